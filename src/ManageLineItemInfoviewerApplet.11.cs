@@ -5,6 +5,7 @@ using System.Linq;
 using System.Web.UI.WebControls;
 using Welririx.CDR;
 using Welririx.Core;
+using Welririx.Core.Business;
 using Welririx.Core.ConfigurationNew.Derived.RateTable;
 using Welririx.Resources.RateTable;
 using Welririx.UI.Web;

@@ -340,6 +340,18 @@ namespace Welririx.Billing
         }
 
         /// <summary>
+        /// This method will create an EditBox with a plain text format and no decimal places
+        /// </summary>
+        /// <returns>EditBox</returns>
+        private EditBox CreateEditBox(string p_strID,
+            bool p_bIsEnabled, int p_iLabelOffSet, string p_strLabelText, int p_iWidth,
+            object p_oTextValue, string p_strLabelTip)
+        {
+            return CreateEditBox(p_strID, p_bIsEnabled, p_iLabelOffSet, p_strLabelText, p_iWidth,
+                p_oTextValue, p_strLabelTip, EditBox.TextFormats.None, 0);
+        }
+
+        /// <summary>
         /// Creates a new HTML Label
         /// </summary>
         /// <param name="p_strID"></param>

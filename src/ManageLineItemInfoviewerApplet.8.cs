@@ -26,6 +26,7 @@ using Welririx.Framework.Feature.User.UserCfg;
 using Welririx.Resources.RateTable;
 using Welririx.Billing;
 using Welririx.Framework;
+using Label = Welririx.UI.Web.Controls.Label;
 
 namespace Welririx.Billing
 {
