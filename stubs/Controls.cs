@@ -24,6 +24,26 @@ namespace Welririx.UI.Web.Controls
             return string.IsNullOrEmpty(value) ? "" : " " + name + "=\"" + HttpUtility.HtmlAttributeEncode(value) + "\"";
         }
 
+        /// <summary>The value at the path of a row: a column of a table row, else a property path of an object.</summary>
+        public static string Eval(object row, string path)
+        {
+            object value = row;
+            DataRowView view = row as DataRowView;
+            if (view != null)
+                value = view.Row.Table.Columns.Contains(path) ? view[path] : null;
+            else
+                foreach (string part in (path ?? "").Split('.'))
+                    value = value == null || value.GetType().GetProperty(part) == null ? null : value.GetType().GetProperty(part).GetValue(value, null);
+            return value is DateTime ? ((DateTime)value).ToShortDateString() : Converter.CastToString(value);
+        }
+
+        /// <summary>The component of the applet whose page the control is on.</summary>
+        public static object Component(Control control, string id)
+        {
+            AppletPage page = control.Page as AppletPage;
+            return page == null || string.IsNullOrEmpty(id) ? null : page.Applet.Components.GetByID(id);
+        }
+
         /// <summary>A value shown in a format: Currency and the numeric formats with their decimal places.</summary>
         public static string Format(string text, EditBox.TextFormats format, short decimalPlaces)
         {
@@ -101,11 +121,15 @@ namespace Welririx.UI.Web.Controls
         public TextFormats FormatType { get; set; }
         public short DecimalPlaces { get; set; }
         public string Text { get; set; }
+        /// <summary>The component of the applet whose DataField the box shows, in place of Text.</summary>
+        public string Component { get; set; }
+        public string DataField { get; set; }
 
         protected override void Render(HtmlTextWriter writer)
         {
+            string text = string.IsNullOrEmpty(Component) ? Text : Html.Eval(Html.Component(this, Component), DataField);
             writer.WriteLine((string.IsNullOrEmpty(LabelText) ? "" : "<label" + Html.Attr("for", ID) + ">" + HttpUtility.HtmlEncode(LabelText.Trim()) + "</label> ")
-                + "<input" + Html.Attr("id", ID) + Html.Attr("value", Html.Format(Text ?? "", FormatType, DecimalPlaces))
+                + "<input" + Html.Attr("id", ID) + Html.Attr("value", Html.Format(text ?? "", FormatType, DecimalPlaces))
                 + Html.Attr("title", LabelTip) + Html.Attr("data-cell", Attributes["data-cell"]) + (Enabled ? "" : " disabled") + "/>");
         }
     }
@@ -129,8 +153,7 @@ namespace Welririx.UI.Web.Controls
         protected override void Render(HtmlTextWriter writer)
         {
             GridColumn[] columns = Controls.OfType<GridColumn>().Where(column => column.Visible).ToArray();
-            AppletPage page = Page as AppletPage;
-            IEnumerable rows = m_rows ?? (page == null || string.IsNullOrEmpty(Component) ? null : page.Applet.Components.GetByID(Component) as IEnumerable);
+            IEnumerable rows = m_rows ?? Html.Component(this, Component) as IEnumerable;
             writer.WriteLine("<table" + Html.Attr("id", ID) + Html.Attr("title", Title) + ">");
             writer.WriteLine("<tr>" + string.Concat(columns.Select(column => "<th" + Html.Attr("title", column.ToolTip) + ">" + column.ID + "</th>")) + "</tr>");
             foreach (object row in rows ?? new object[0])
@@ -149,21 +172,9 @@ namespace Welririx.UI.Web.Controls
 
         internal string Cell(object row)
         {
-            string text = HttpUtility.HtmlEncode(Value(row, DataField ?? ID));
+            string text = HttpUtility.HtmlEncode(Html.Eval(row, DataField ?? ID));
             return string.IsNullOrEmpty(Zoom) || string.IsNullOrEmpty(ZoomRule) ? text
-                : "<a" + Html.Attr("id", ID + "_" + Value(row, ZoomRule)) + Html.Attr("event", Zoom) + ">" + text + "</a>";
-        }
-
-        private static string Value(object row, string path)
-        {
-            object value = row;
-            DataRowView view = row as DataRowView;
-            if (view != null)
-                value = view.Row.Table.Columns.Contains(path) ? view[path] : null;
-            else
-                foreach (string part in path.Split('.'))
-                    value = value == null || value.GetType().GetProperty(part) == null ? null : value.GetType().GetProperty(part).GetValue(value, null);
-            return value is DateTime ? ((DateTime)value).ToShortDateString() : Converter.CastToString(value);
+                : "<a" + Html.Attr("id", ID + "_" + Html.Eval(row, ZoomRule)) + Html.Attr("event", Zoom) + ">" + text + "</a>";
         }
     }
 

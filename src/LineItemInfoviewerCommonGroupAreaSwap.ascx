@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:GroupArea ID="gaLineItemInformation" runat="server" />

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:Grid ID="grdAdjustment" runat="server"><wx:GridColumn ID="gcAdjustmentKey" runat="server" /><wx:GridColumn ID="gcAdjustmentType" runat="server" /><wx:GridColumn ID="gcReason" runat="server" /><wx:GridColumn ID="gcCreditAmount" runat="server" /><wx:GridColumn ID="gcAppliedAmount" runat="server" /><wx:GridColumn ID="gcAppliedAdjustmentAmount" runat="server" /></wx:Grid>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:Grid ID="grdOneoffCharge" runat="server" Title="ONE-OFF CHARGES" Component="OneoffChargeCollection"><wx:GridColumn ID="gcOneoffChargeKey" runat="server" DataField="OneoffChargeKey" /><wx:GridColumn ID="gcQuantity" runat="server" DataField="Quantity" /><wx:GridColumn ID="gcUnitOfMeasure" runat="server" DataField="UnitOfMeasure" /><wx:GridColumn ID="gcAmount" runat="server" DataField="Amount" /><wx:GridColumn ID="gcSubtotal" runat="server" DataField="Subtotal" /></wx:Grid>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="Welririx.Billing.LineItemInfoviewerPenaltyTabGroupAreaSwap" %>
+<wx:GroupArea ID="gaPenalty" runat="server" />

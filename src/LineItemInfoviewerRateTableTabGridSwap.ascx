@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:Grid ID="dgRateInformation" runat="server"><wx:GridColumn ID="gcRateCode" runat="server" Zoom="OnClickRateCode" ZoomRule="gcRateTableSetupKey" /><wx:GridColumn ID="gcEffectiveDate" runat="server" /><wx:GridColumn ID="gcFullAmount" runat="server" /><wx:GridColumn ID="gcProratedAmount" runat="server" /><wx:GridColumn ID="gcRateTableSetupKey" runat="server" /></wx:Grid>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:GroupArea ID="gaSummary" runat="server" />

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:Grid ID="grdSummaryPayments" runat="server" Title="PAYMENTS" Component="PaymentCollection"><wx:GridColumn ID="gcPayKey" runat="server" DataField="PaymentKey" /><wx:GridColumn ID="gcBatchNumber" runat="server" DataField="PaymentBatch.Number" /><wx:GridColumn ID="gcTraceNumber" runat="server" DataField="TraceNumber" /><wx:GridColumn ID="gcPaymentDate" runat="server" DataField="PaymentDate" /><wx:GridColumn ID="gcAmount" runat="server" DataField="Amount" /></wx:Grid>

@@ -1,0 +1,5 @@
+<%@ Control Language="C#" %>
+<wx:TabPane ID="tpLineItemInfoviewerTabcontrol" runat="server">
+  <wx:TabPage ID="tabPageSummary" FillEvent="OnClickSummaryTab" runat="server" />
+  <wx:TabPage ID="tabPageLineItem" FillEvent="OnClickLineItemTab" runat="server" />
+</wx:TabPane>

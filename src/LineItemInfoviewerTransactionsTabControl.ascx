@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:Grid ID="grdTransactions" runat="server" Title="TRANSACTIONS"><wx:GridColumn ID="TRANNO" runat="server" Zoom="OnClickTransactionNumber" ZoomRule="TRANNO" /><wx:GridColumn ID="TRANDATE" runat="server" /><wx:GridColumn ID="EMPLOYEENAME" runat="server" /><wx:GridColumn ID="TRANDES" runat="server" /><wx:GridColumn ID="TRANTYPE" runat="server" /><wx:GridColumn ID="AMOUNT" runat="server" /></wx:Grid>
