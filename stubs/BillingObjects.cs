@@ -312,7 +312,7 @@ namespace Welririx.Billing
         /// <summary>The payments of the keys as a table, with an applied amount of zero to be totalled by the caller.</summary>
         public Result LoadPaymentDetailsForLineItem(ArrayList payKeys, ref DataTable table)
         {
-            table = Database.Project(table, Record.List<Payment>(Database.Rows("Payment", "PaymentKey", payKeys)).Select(p => new Dictionary<string, object>
+            table = Database.Project(table, Record.List<Payment>(Database.RowsIn("Payment", "PaymentKey", payKeys)).Select(p => new Dictionary<string, object>
                 {
                     { "gcPayKey", p.PaymentKey }, { "gcBatchNumber", p.Number }, { "gcTraceNumber", p.TraceNumber },
                     { "gcPaymentDate", p.PaymentDate }, { "gcAmount", p.Amount }, { "gcAppliedAmount", 0m }
@@ -322,7 +322,7 @@ namespace Welririx.Billing
             return Result.Success;
         }
 
-        public Result LoadPaymentDetails(ArrayList payKeys, string filter) { return Fill(Database.Rows("Payment", "PaymentKey", payKeys)); }
+        public Result LoadPaymentDetails(ArrayList payKeys, string filter) { return Fill(Database.RowsIn("Payment", "PaymentKey", payKeys)); }
     }
 
     public class Adjustment : Record, IAdjustment
@@ -359,7 +359,7 @@ namespace Welririx.Billing
     {
         public Result LoadAdjustmentDetails(ArrayList adjustmentKeys, ref DataTable table)
         {
-            Fill(Database.Rows("Adjustment", "AdjustmentKey", adjustmentKeys));
+            Fill(Database.RowsIn("Adjustment", "AdjustmentKey", adjustmentKeys));
             table = Database.Project(table, Items.Select(a => a.Details()), Adjustment.DetailColumns);
             return Result.Success;
         }
@@ -394,7 +394,7 @@ namespace Welririx.Billing
     {
         public Result LoadDepositAdjustmentDetailsForLineItem(ArrayList adjustmentKeys, ref DataTable table)
         {
-            Fill(Database.Rows("DepositAdjustment", "DepositAdjustmentKey", adjustmentKeys));
+            Fill(Database.RowsIn("DepositAdjustment", "DepositAdjustmentKey", adjustmentKeys));
             table = Database.Project(table, Items.Select(a => a.Details()), Adjustment.DetailColumns);
             return Result.Success;
         }
@@ -415,7 +415,7 @@ namespace Welririx.Billing
 
     public class DepositChargeCollection : RecordCollection<DepositCharge>, IDepositChargeCollection
     {
-        public Result LoadDepositChargesDetails(ArrayList depositChargeKeys) { return Fill(Database.Rows("DepositCharge", "DepositChargeKey", depositChargeKeys)); }
+        public Result LoadDepositChargesDetails(ArrayList depositChargeKeys) { return Fill(Database.RowsIn("DepositCharge", "DepositChargeKey", depositChargeKeys)); }
     }
 
     public class OneoffCharge : Record, IOneoffCharge
@@ -431,7 +431,7 @@ namespace Welririx.Billing
 
     public class OneoffChargeCollection : RecordCollection<OneoffCharge>, IOneoffChargeCollection
     {
-        public Result LoadOneoffChargesDetails(ArrayList oneoffChargeKeys) { return Fill(Database.Rows("OneoffCharge", "OneoffChargeKey", oneoffChargeKeys)); }
+        public Result LoadOneoffChargesDetails(ArrayList oneoffChargeKeys) { return Fill(Database.RowsIn("OneoffCharge", "OneoffChargeKey", oneoffChargeKeys)); }
     }
 
     /// <summary>An account transaction, keyed by its transaction number.</summary>
@@ -482,13 +482,13 @@ namespace Welririx.Billing
 
         public Result LoadBillTransactionsForAdjustment(ArrayList transactionNumbers)
         {
-            return Fill(Database.Rows("AccountTransaction", "TransactionNumber", transactionNumbers));
+            return Fill(Database.RowsIn("AccountTransaction", "TransactionNumber", transactionNumbers));
         }
 
         /// <summary>The penalty charges and payments on the line items of the account, one table row each.</summary>
         public Result LoadTransactionsForPenalty(ArrayList lineItemKeys, int accountKey, ref DataSetPager pager)
         {
-            IEnumerable<Dictionary<string, object>> rows = Database.Rows("AccountTransaction", "LineItemKey", lineItemKeys)
+            IEnumerable<Dictionary<string, object>> rows = Database.RowsIn("AccountTransaction", "LineItemKey", lineItemKeys)
                 .Where(row => Database.Int(row, "PenaltyKey") > 1)
                 .Select(row => new { Row = row, LineItem = (LineItem)new LineItem().Attach(Database.Str(row, "LineItemKey")) })
                 .Where(t => t.LineItem.Bill.Account.AccountKey == accountKey)
@@ -647,14 +647,14 @@ namespace Welririx.Billing
     {
         public Result LoadPenalizeLineItems(ArrayList penaltyKeys, int accountKey)
         {
-            Result result = Fill(Database.Rows("LineItemPenalty", "PenaltyKey", penaltyKeys));
+            Result result = Fill(Database.RowsIn("LineItemPenalty", "PenaltyKey", penaltyKeys));
             foreach (LineItemPenalty penalty in Items.Where(p => p.LineItem.Bill.Account.AccountKey != accountKey).ToList()) Remove(penalty);
             return result;
         }
 
         public Result LoadPenaltyLineItems(ArrayList penaltyKeys, long lineItemKey)
         {
-            return Fill(Database.Rows("LineItemPenalty", "PenaltyKey", penaltyKeys).Where(row => Database.Long(row, "LineItemKey") == lineItemKey));
+            return Fill(Database.RowsIn("LineItemPenalty", "PenaltyKey", penaltyKeys).Where(row => Database.Long(row, "LineItemKey") == lineItemKey));
         }
     }
 

@@ -48,11 +48,11 @@ namespace Welririx.Core.Data
         /// <summary>Rows of a table whose column holds the value (compared as text).</summary>
         public static IEnumerable<DataRow> Rows(string table, string column, object value)
         {
-            return Rows(table, column, new[] { value });
+            return RowsIn(table, column, new[] { value });
         }
 
         /// <summary>Rows of a table whose column holds one of the values.</summary>
-        public static IEnumerable<DataRow> Rows(string table, string column, IEnumerable values)
+        public static IEnumerable<DataRow> RowsIn(string table, string column, IEnumerable values)
         {
             DataTable dataTable = Table(table);
             if (dataTable == null || !dataTable.Columns.Contains(column)) return new DataRow[0];
