@@ -1,7 +1,6 @@
 <%@ Control Language="C#" Inherits="Welririx.Billing.LineItemInfoviewerSummary_LineItem_RefundTabControl" %>
-<wx:GroupArea ID="gaRefund" runat="server">
 <wx:TabPane ID="tpRefundInfoviewerTabcontrol" runat="server">
   <wx:TabPage ID="tabPageSummary" FillEvent="OnClickSummaryTab" runat="server" />
   <wx:TabPage ID="tabPageLineItem" FillEvent="OnClickLineItemTab" runat="server" />
 </wx:TabPane>
-</wx:GroupArea>
+<wx:GroupArea ID="gaRefund" runat="server" />
