@@ -335,15 +335,15 @@ namespace Welririx.Billing
         public IComments Comments { get { return new CodeValue(Str("Comments"), ""); } }
         public ICodeValue AdjustmentTypeSetup { get { return new CodeValue(Str("AdjustmentType"), ""); } }
 
-        /// <summary>The adjustment as a row of the adjustment tables; applied and other amounts are totalled by the caller.</summary>
-        internal Dictionary<string, object> Details()
+        /// <summary>An adjustment's row of the adjustment tables; applied and other amounts are totalled by the caller.</summary>
+        internal static Dictionary<string, object> Details(DataRow row, int key)
         {
             return new Dictionary<string, object>
             {
-                { "gcAdjustmentKey", Key }, { "gcAdjustmentType", Str("AdjustmentType") }, { "gcReason", Str("ReasonDescription") },
-                { "gcCreditAmount", Dec("Amount") }, { "gcAppliedAmount", 0m }, { "gcAppliedAdjustmentAmount", 0m }, { "gcOtherAmount", 0m },
-                { "gcStatus", Str("Status") }, { "gcStatusBy", Str("StatusBy") }, { "gcStatusDate", Date("StatusDate") },
-                { "gcIsFullyPaid", Bool("IsFullyPaid") ? "Y" : "N" }
+                { "gcAdjustmentKey", key }, { "gcAdjustmentType", Database.Str(row, "AdjustmentType") }, { "gcReason", Database.Str(row, "ReasonDescription") },
+                { "gcCreditAmount", Database.Dec(row, "Amount") }, { "gcAppliedAmount", 0m }, { "gcAppliedAdjustmentAmount", 0m }, { "gcOtherAmount", 0m },
+                { "gcStatus", Database.Str(row, "Status") }, { "gcStatusBy", Database.Str(row, "StatusBy") }, { "gcStatusDate", Database.Date(row, "StatusDate") },
+                { "gcIsFullyPaid", Database.Bool(row, "IsFullyPaid") ? "Y" : "N" }
             };
         }
 
@@ -360,7 +360,7 @@ namespace Welririx.Billing
         public Result LoadAdjustmentDetails(ArrayList adjustmentKeys, ref DataTable table)
         {
             Fill(Database.RowsIn("Adjustment", "AdjustmentKey", adjustmentKeys));
-            table = Database.Project(table, Items.Select(a => a.Details()), Adjustment.DetailColumns);
+            table = Database.Project(table, Items.Select(a => Adjustment.Details(a.Row, a.AdjustmentKey)), Adjustment.DetailColumns);
             return Result.Success;
         }
 
@@ -373,21 +373,12 @@ namespace Welririx.Billing
     /// <summary>A deposit adjustment; its table has the columns of Adjustment.</summary>
     public class DepositAdjustment : Record, IDepositAdjustment
     {
-        private readonly Adjustment m_details = new Adjustment();
-
         public DepositAdjustment() : base("DepositAdjustment", "DepositAdjustmentKey") { }
         public int DepositAdjustmentKey { get { return Key; } }
         public IEmployee AdjustedBy { get { return Ref<Employee>("AdjustedByKey"); } }
         public DateTime AdjustmentDateTime { get { return Date("AdjustmentDateTime"); } }
         public ICodeValue Reason { get { return new CodeValue(Str("Reason"), Str("ReasonDescription")); } }
         public IComments Comments { get { return new CodeValue(Str("Comments"), ""); } }
-
-        internal Dictionary<string, object> Details()
-        {
-            Dictionary<string, object> details = ((Adjustment)m_details.Attach(Row)).Details();
-            details["gcAdjustmentKey"] = Key;
-            return details;
-        }
     }
 
     public class DepositAdjustmentCollection : RecordCollection<DepositAdjustment>, IDepositAdjustmentCollection
@@ -395,7 +386,7 @@ namespace Welririx.Billing
         public Result LoadDepositAdjustmentDetailsForLineItem(ArrayList adjustmentKeys, ref DataTable table)
         {
             Fill(Database.RowsIn("DepositAdjustment", "DepositAdjustmentKey", adjustmentKeys));
-            table = Database.Project(table, Items.Select(a => a.Details()), Adjustment.DetailColumns);
+            table = Database.Project(table, Items.Select(a => Adjustment.Details(a.Row, a.DepositAdjustmentKey)), Adjustment.DetailColumns);
             return Result.Success;
         }
 

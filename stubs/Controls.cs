@@ -41,7 +41,7 @@ namespace Welririx.UI.Web.Controls
         public static object Component(Control control, string id)
         {
             AppletPage page = control.Page as AppletPage;
-            return page == null || string.IsNullOrEmpty(id) ? null : page.Applet.Components.GetByID(id);
+            return page == null || string.IsNullOrEmpty(id) ? null : page.Applet.CompList.GetByID(id);
         }
 
         /// <summary>A value shown in a format: Currency and the numeric formats with their decimal places.</summary>

@@ -26,7 +26,7 @@ namespace Welririx.Core
         private ResultSeverity m_severity = ResultSeverity.Success;
         private bool m_noDataFound;
 
-        public Result() { }
+        private Result() { }
 
         public Result(object source, long code, ResultSeverity severity, string message)
         {
@@ -121,7 +121,7 @@ namespace Welririx.Core
 
         public static DateTime GetDateNow() { return DateTime.Now; }
 
-        public static SchemaLoader GetSchemaLoader(object provider) { return new SchemaLoader((DataSet)provider); }
+        public static SchemaLoader GetSchemaLoader(object provider) { return new SchemaLoader(); }
 
         public static LocalStrings Strings { get { return s_strings; } }
 

@@ -200,11 +200,10 @@ namespace Welririx.Core.Data
         }
     }
 
-    /// <summary>The tables a select reads: its first table and those joined to it.</summary>
+    /// <summary>The tables a select reads: its first table, and those that the common ids of its columns refer to.</summary>
     public class CDBSchema
     {
         internal string RootTable;
-        internal readonly List<string> Joins = new List<string>();
     }
 
     public class SchemaLoader
@@ -227,19 +226,15 @@ namespace Welririx.Core.Data
             { "TransactionDesignator", "TRANSACTIONDESIGNATOR" }
         };
 
-        private readonly DataSet m_data;
-
-        public SchemaLoader(DataSet data) { m_data = data; }
-
         public void GenerateSchemaByCommonID(string product, string commonId, ref CDBSchema schema)
         {
             schema = new CDBSchema { RootTable = commonId };
         }
 
+        /// <summary>A joined table: the select follows the references of each column's common id itself.</summary>
         public void AddToSchemaByCommonID(string product, string commonId, ref CDBSchema schema)
         {
             if (schema == null) schema = new CDBSchema { RootTable = commonId.Split('.')[0] };
-            schema.Joins.Add(commonId);
         }
 
         internal static string ColumnName(string commonId)

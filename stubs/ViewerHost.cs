@@ -71,12 +71,12 @@ namespace Welririx.UI.Web
             AppletPage page = (AppletPage)BuildManager.CreateInstanceFromVirtualPath(m_applet.WindowUrl, typeof(Page));
             m_applet.WindowUrl = null;
             page.Applet = m_applet;
-            m_applet.View = page;
+            m_applet.Page = page;
             Result loaded = Result.Success;
-            page.Load += (sender, e) => loaded += Guard(m_applet.LoadView);
-            m_applet.InRequest = true;
+            page.Load += (sender, e) => loaded += Guard(m_applet.InitialLoad);
+            m_applet.InViewPage = true;
             try { page.ProcessRequest(HttpContext.Current); }
-            finally { m_applet.InRequest = false; }
+            finally { m_applet.InViewPage = false; }
             return loaded;
         }
 
@@ -85,7 +85,7 @@ namespace Welririx.UI.Web
         {
             Result result = Result.Success;
             TabPane pane;
-            while (m_applet.View != null && (pane = InfoViewerApplet.All(m_applet.View).OfType<TabPane>().FirstOrDefault(p => !p.Shown)) != null)
+            while (m_applet.Page != null && (pane = InfoViewerApplet.All(m_applet.Page).OfType<TabPane>().FirstOrDefault(p => !p.Shown)) != null)
             {
                 pane.Shown = true;
                 TabPage first = pane.Controls.OfType<TabPage>().FirstOrDefault(page => page.Visible);
@@ -97,18 +97,18 @@ namespace Welririx.UI.Web
         /// <summary>A click on a tab page, a label with an event, or a grid link (its column's ID, "_" and the row's key).</summary>
         private Result Click(string id)
         {
-            m_applet.Context.SourceID = id;
-            Control control = InfoViewerApplet.Find(m_applet.View, id);
+            m_applet.VContext.SourceID = id;
+            Control control = InfoViewerApplet.Find(m_applet.Page, id);
             TabPage tabPage = control as TabPage;
             if (tabPage != null)
             {
-                Result result = m_applet.LoadTab(tabPage.UniqueID);
+                Result result = m_applet.InitialLoad(tabPage.UniqueID);
                 return result.IsSuccess ? result + Fire(tabPage.FillEvent, id) : result;
             }
             Label label = control as Label;
             if (label != null && !string.IsNullOrEmpty(label.InfoViewer)) return Fire(label.InfoViewer);
             int split = id.LastIndexOf('_');
-            GridColumn column = split < 0 || m_applet.View == null ? null : InfoViewerApplet.All(m_applet.View).OfType<GridColumn>()
+            GridColumn column = split < 0 || m_applet.Page == null ? null : InfoViewerApplet.All(m_applet.Page).OfType<GridColumn>()
                 .FirstOrDefault(c => c.ID == id.Substring(0, split) && !string.IsNullOrEmpty(c.Zoom));
             if (column != null) return Fire(column.Zoom, id.Substring(split + 1));
             return new Result(this, WebAppletStatus.ItemNotFound, ResultSeverity.Error, "Nothing to click with the ID " + id + ".");
@@ -151,10 +151,10 @@ namespace Welririx.UI.Web
         private string Render(Result result)
         {
             StringWriter text = new StringWriter();
-            if (m_applet.View != null)
+            if (m_applet.Page != null)
             {
                 NewContext();
-                using (HtmlTextWriter writer = new HtmlTextWriter(text)) m_applet.View.RenderControl(writer);
+                using (HtmlTextWriter writer = new HtmlTextWriter(text)) m_applet.Page.RenderControl(writer);
             }
             text.WriteLine("== the applet asked the host ==");
             foreach (string call in m_applet.Calls) text.WriteLine(call);

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Resources;
 using System.Web.UI;
 using Welririx.Core;
 using Welririx.UI.Web.Events;
@@ -113,24 +112,16 @@ namespace Welririx.UI.Web
         /// <summary>The folder of the applet's pages: the web root.</summary>
         protected string PagePath { get { return "~"; } }
 
-        protected ComponentList CompList { get { return m_compList; } }
-
-        internal ComponentList Components { get { return m_compList; } }
+        protected internal ComponentList CompList { get { return m_compList; } }
 
         public UserContext CurrentUser { get; internal set; }
 
-        protected ViewContext VContext { get { return m_viewContext; } }
+        protected internal ViewContext VContext { get { return m_viewContext; } }
 
-        internal ViewContext Context { get { return m_viewContext; } }
-
-        protected AppletPage Page { get { return View; } }
-
-        internal AppletPage View { get; set; }
+        protected internal AppletPage Page { get; internal set; }
 
         /// <summary>True while the page is in its own request, before it renders.</summary>
-        protected bool InViewPage { get { return InRequest; } }
-
-        internal bool InRequest { get; set; }
+        protected internal bool InViewPage { get; internal set; }
 
         protected bool PerformToWindow { get; set; }
 
@@ -138,13 +129,9 @@ namespace Welririx.UI.Web
 
         protected virtual Result SetDefaultValues() { return Result.Success; }
 
-        protected virtual Result InitialLoad() { return Result.Success; }
+        protected internal virtual Result InitialLoad() { return Result.Success; }
 
-        protected virtual Result InitialLoad(string id) { return Result.Success; }
-
-        internal Result LoadView() { return InitialLoad(); }
-
-        internal Result LoadTab(string id) { return InitialLoad(id); }
+        protected internal virtual Result InitialLoad(string id) { return Result.Success; }
 
         public virtual Result InfoNextButtonClicked(object key, bool windowClosed)
         {
@@ -223,13 +210,13 @@ namespace Welririx.UI.Web
             if (target == null)
                 return new Result(this, WebAppletStatus.ItemNotFound, ResultSeverity.Error, "No control " + id + " to load " + path + " into.");
             target.Controls.Clear();
-            target.Controls.Add(View.LoadControl(path));
+            target.Controls.Add(Page.LoadControl(path));
             return Result.Success;
         }
 
         protected string GetDecoratedName(string id) { return id; }
 
-        protected Control FindControl(string id) { return Find(View, id); }
+        protected Control FindControl(string id) { return Find(Page, id); }
 
         protected T FindControl<T>(string id) where T : Control { return FindControl(id) as T; }
 
@@ -255,7 +242,7 @@ namespace Welririx.UI.Web
         /// <summary>Sets the value of the control of that ID, else of the first whose ID contains it.</summary>
         protected void SetControlValueContaining(string id, string value)
         {
-            Control control = FindControl(id) ?? (View == null ? null : All(View).FirstOrDefault(c => c.ID != null && c.ID.Contains(id)));
+            Control control = FindControl(id) ?? (Page == null ? null : All(Page).FirstOrDefault(c => c.ID != null && c.ID.Contains(id)));
             if (control is Controls.EditBox) ((Controls.EditBox)control).Text = value;
             else if (control is Controls.Label) ((Controls.Label)control).Text = value;
         }
@@ -263,7 +250,8 @@ namespace Welririx.UI.Web
         /// <summary>The applet's message of that id, its {0}, {1}, ... filled from the arguments.</summary>
         protected string LoadLocalString(string id, params string[] args)
         {
-            string text = new ResourceManager(GetType()).GetString(id, CultureInfo.CurrentUICulture) ?? id;
+            string text = id;
+            ServerApplication.Strings.LoadLocalString(ref text, this, id);
             return string.Format(text, args);
         }
 
