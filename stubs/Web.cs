@@ -94,7 +94,6 @@ namespace Welririx.UI.Web
         private readonly Dictionary<string, object> m_state = new Dictionary<string, object>();
         private readonly ComponentList m_compList = new ComponentList();
         private readonly ViewContext m_viewContext = new ViewContext();
-        private object m_infoViewerKey;
 
         /// <summary>What the applet asked of the host since the host last read it.</summary>
         internal readonly List<string> Calls = new List<string>();
@@ -125,7 +124,7 @@ namespace Welririx.UI.Web
 
         protected bool PerformToWindow { get; set; }
 
-        protected virtual void CleanUpStateSettings() { m_infoViewerKey = null; }
+        protected virtual void CleanUpStateSettings() { }
 
         protected virtual Result SetDefaultValues() { return Result.Success; }
 
@@ -133,25 +132,15 @@ namespace Welririx.UI.Web
 
         protected internal virtual Result InitialLoad(string id) { return Result.Success; }
 
-        public virtual Result InfoNextButtonClicked(object key, bool windowClosed)
-        {
-            m_infoViewerKey = key;
-            return Result.Success;
-        }
+        public virtual Result InfoNextButtonClicked(object key, bool windowClosed) { return Result.Success; }
 
-        public virtual Result InfoPreviousButtonClicked(object key, bool windowClosed)
-        {
-            m_infoViewerKey = key;
-            return Result.Success;
-        }
+        public virtual Result InfoPreviousButtonClicked(object key, bool windowClosed) { return Result.Success; }
 
-        /// <summary>Starts a viewer session on the key: the last session's state is cleared and the defaults set.</summary>
+        /// <summary>Starts a viewer session: the last session's state is cleared and the defaults set.</summary>
         protected Result InitInfoViewer(object key, string name)
         {
             CleanUpStateSettings();
-            Result res = SetDefaultValues();
-            m_infoViewerKey = key;
-            return res;
+            return SetDefaultValues();
         }
 
         protected void ClearStateValue(string key) { m_state.Remove(key); }
