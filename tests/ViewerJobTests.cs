@@ -49,6 +49,7 @@ public class ViewerJobTests
         Assert.Equal("($5.00)", m_viewer.Value("ebTotalRebated"));
         Assert.Equal("$46.00", m_viewer.Value("ebTotalOutstanding"));
         Assert.Contains("<tr><td>400</td><td>10/5/2026</td><td>B-4</td><td>4001</td><td>50.00</td><td>-25.00</td></tr>", m_viewer.Page);
+        Assert.Contains("<tr><td>602</td><td>GOODWILL</td><td>Goodwill</td><td>-60.00</td><td>0</td><td>35.00</td></tr>", m_viewer.Page);
     }
 
     [Fact]
