@@ -57,7 +57,7 @@ namespace Welririx.Core
 
         public override string ToString()
         {
-            return m_messages.Count > 0 ? string.Join("; ", m_messages) : "Success";
+            return m_messages.Count > 0 ? m_severity + " | " + string.Join("; ", m_messages) : "Success";
         }
     }
 

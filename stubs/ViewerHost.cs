@@ -58,8 +58,9 @@ namespace Welririx.UI.Web
         private string Run(Func<Result> action)
         {
             m_applet.Calls.Clear();
+            NewContext();
             Result result = Guard(action);
-            if (m_applet.WindowUrl != null) result += OpenWindow();
+            if (m_applet.WindowUrl != null) result += Guard(OpenWindow);
             result += ShowNewTabPanes();
             return Render(result);
         }
@@ -67,7 +68,6 @@ namespace Welririx.UI.Web
         /// <summary>Opens the page the applet asked for; its load calls the applet's InitialLoad.</summary>
         private Result OpenWindow()
         {
-            NewContext();
             AppletPage page = (AppletPage)BuildManager.CreateInstanceFromVirtualPath(m_applet.WindowUrl, typeof(Page));
             m_applet.WindowUrl = null;
             page.Applet = m_applet;

@@ -74,8 +74,9 @@ public class ViewerJobTests
     public void TransactionsTab_ListsTransactionsNewestFirstAndOpensOne()
     {
         m_viewer.Open("1002").Do("click", "tabPageTransactions");
-        Assert.Contains("<tr><td><a id=\"TRANNO_5051\" event=\"OnClickTransactionNumber\">5051</a></td><td>2026-10-02</td><td>Lee Park</td><td>Penalty</td><td>Adjustment</td><td>-1.00</td></tr>\r\n"
-            + "<tr><td><a id=\"TRANNO_5050\" event=\"OnClickTransactionNumber\">5050</a></td><td>2026-09-29</td><td>Lee Park</td><td>Principal</td><td>Charge</td><td>36.00</td></tr>", m_viewer.Page.Replace("\r\n", "\n").Replace("\n", "\r\n"));
+        Assert.Contains("<tr><td><a id=\"TRANNO_5051\" event=\"OnClickTransactionNumber\">5051</a></td><td>2026-10-02</td><td>Lee Park</td><td>Penalty</td><td>Adjustment</td><td>-1.00</td></tr>", m_viewer.Page);
+        Assert.Contains("<tr><td><a id=\"TRANNO_5050\" event=\"OnClickTransactionNumber\">5050</a></td><td>2026-09-29</td><td>Lee Park</td><td>Principal</td><td>Charge</td><td>36.00</td></tr>", m_viewer.Page);
+        Assert.True(m_viewer.Page.IndexOf("TRANNO_5051") < m_viewer.Page.IndexOf("TRANNO_5050"));
         m_viewer.Do("click", "TRANNO_5050");
         Assert.Contains("CallChildApplet Welririx.Billing.TransactionInfoViewerApplet(A_5050)", m_viewer.Page);
     }
