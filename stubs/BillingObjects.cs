@@ -325,75 +325,75 @@ namespace Welririx.Billing
         public Result LoadPaymentDetails(ArrayList payKeys, string filter) { return Fill(Database.RowsIn("Payment", "PaymentKey", payKeys)); }
     }
 
-    public class Adjustment : Record, IAdjustment
+    /// <summary>What an adjustment and a deposit adjustment have alike; their tables have the same columns.</summary>
+    public abstract class AdjustmentRecord : Record
     {
-        public Adjustment() : base("Adjustment", "AdjustmentKey") { }
-        public int AdjustmentKey { get { return Key; } }
+        protected AdjustmentRecord(string table, string keyColumn) : base(table, keyColumn) { }
         public IEmployee AdjustedBy { get { return Ref<Employee>("AdjustedByKey"); } }
         public DateTime AdjustmentDateTime { get { return Date("AdjustmentDateTime"); } }
         public ICodeValue Reason { get { return new CodeValue(Str("Reason"), Str("ReasonDescription")); } }
         public IComments Comments { get { return new CodeValue(Str("Comments"), ""); } }
-        public ICodeValue AdjustmentTypeSetup { get { return new CodeValue(Str("AdjustmentType"), ""); } }
 
-        /// <summary>An adjustment's row of the adjustment tables; applied and other amounts are totalled by the caller.</summary>
-        internal static Dictionary<string, object> Details(DataRow row, int key)
+        /// <summary>The adjustment's row of the adjustment tables; applied and other amounts are totalled by the caller.</summary>
+        internal Dictionary<string, object> Details()
         {
             return new Dictionary<string, object>
             {
-                { "gcAdjustmentKey", key }, { "gcAdjustmentType", Database.Str(row, "AdjustmentType") }, { "gcReason", Database.Str(row, "ReasonDescription") },
-                { "gcCreditAmount", Database.Dec(row, "Amount") }, { "gcAppliedAmount", 0m }, { "gcAppliedAdjustmentAmount", 0m }, { "gcOtherAmount", 0m },
-                { "gcStatus", Database.Str(row, "Status") }, { "gcStatusBy", Database.Str(row, "StatusBy") }, { "gcStatusDate", Database.Date(row, "StatusDate") },
-                { "gcIsFullyPaid", Database.Bool(row, "IsFullyPaid") ? "Y" : "N" }
+                { "gcAdjustmentKey", Key }, { "gcAdjustmentType", Str("AdjustmentType") }, { "gcReason", Str("ReasonDescription") },
+                { "gcCreditAmount", Dec("Amount") }, { "gcAppliedAmount", 0m }, { "gcAppliedAdjustmentAmount", 0m }, { "gcOtherAmount", 0m },
+                { "gcStatus", Str("Status") }, { "gcStatusBy", Str("StatusBy") }, { "gcStatusDate", Date("StatusDate") },
+                { "gcIsFullyPaid", Bool("IsFullyPaid") ? "Y" : "N" }
             };
         }
-
-        internal static readonly object[] DetailColumns =
-        {
-            "gcAdjustmentKey", typeof(int), "gcAdjustmentType", typeof(string), "gcReason", typeof(string), "gcCreditAmount", typeof(decimal),
-            "gcAppliedAmount", typeof(decimal), "gcAppliedAdjustmentAmount", typeof(decimal), "gcOtherAmount", typeof(decimal),
-            "gcStatus", typeof(string), "gcStatusBy", typeof(string), "gcStatusDate", typeof(DateTime), "gcIsFullyPaid", typeof(string)
-        };
     }
 
-    public class AdjustmentCollection : RecordCollection<Adjustment>, IAdjustmentCollection
+    public class Adjustment : AdjustmentRecord, IAdjustment
     {
-        public Result LoadAdjustmentDetails(ArrayList adjustmentKeys, ref DataTable table)
-        {
-            Fill(Database.RowsIn("Adjustment", "AdjustmentKey", adjustmentKeys));
-            table = Database.Project(table, Items.Select(a => Adjustment.Details(a.Row, a.AdjustmentKey)), Adjustment.DetailColumns);
-            return Result.Success;
-        }
-
-        public Result LoadAdjustmentDetailsForLineItem(ArrayList adjustmentKeys, ref DataTable table)
-        {
-            return LoadAdjustmentDetails(adjustmentKeys, ref table);
-        }
+        public Adjustment() : base("Adjustment", "AdjustmentKey") { }
+        public int AdjustmentKey { get { return Key; } }
+        public ICodeValue AdjustmentTypeSetup { get { return new CodeValue(Str("AdjustmentType"), ""); } }
     }
 
-    /// <summary>A deposit adjustment; its table has the columns of Adjustment.</summary>
-    public class DepositAdjustment : Record, IDepositAdjustment
+    public class DepositAdjustment : AdjustmentRecord, IDepositAdjustment
     {
         public DepositAdjustment() : base("DepositAdjustment", "DepositAdjustmentKey") { }
         public int DepositAdjustmentKey { get { return Key; } }
-        public IEmployee AdjustedBy { get { return Ref<Employee>("AdjustedByKey"); } }
-        public DateTime AdjustmentDateTime { get { return Date("AdjustmentDateTime"); } }
-        public ICodeValue Reason { get { return new CodeValue(Str("Reason"), Str("ReasonDescription")); } }
-        public IComments Comments { get { return new CodeValue(Str("Comments"), ""); } }
     }
 
-    public class DepositAdjustmentCollection : RecordCollection<DepositAdjustment>, IDepositAdjustmentCollection
+    /// <summary>Adjustments loaded by key, with their rows as a table.</summary>
+    public abstract class AdjustmentRecordCollection<T> : RecordCollection<T> where T : AdjustmentRecord, new()
     {
-        public Result LoadDepositAdjustmentDetailsForLineItem(ArrayList adjustmentKeys, ref DataTable table)
+        private readonly string m_table;
+
+        protected AdjustmentRecordCollection(string table) { m_table = table; }
+
+        protected Result LoadDetails(ArrayList adjustmentKeys, ref DataTable table)
         {
-            Fill(Database.RowsIn("DepositAdjustment", "DepositAdjustmentKey", adjustmentKeys));
-            table = Database.Project(table, Items.Select(a => Adjustment.Details(a.Row, a.DepositAdjustmentKey)), Adjustment.DetailColumns);
+            Fill(Database.RowsIn(m_table, m_table + "Key", adjustmentKeys));
+            table = Database.Project(table, Items.Select(a => a.Details()),
+                "gcAdjustmentKey", typeof(int), "gcAdjustmentType", typeof(string), "gcReason", typeof(string), "gcCreditAmount", typeof(decimal),
+                "gcAppliedAmount", typeof(decimal), "gcAppliedAdjustmentAmount", typeof(decimal), "gcOtherAmount", typeof(decimal),
+                "gcStatus", typeof(string), "gcStatusBy", typeof(string), "gcStatusDate", typeof(DateTime), "gcIsFullyPaid", typeof(string));
             return Result.Success;
         }
+    }
 
-        public Result LoadDepositAdjustmentDetails(ArrayList adjustmentKeys, ref DataTable table)
-        {
-            return LoadDepositAdjustmentDetailsForLineItem(adjustmentKeys, ref table);
-        }
+    public class AdjustmentCollection : AdjustmentRecordCollection<Adjustment>, IAdjustmentCollection
+    {
+        public AdjustmentCollection() : base("Adjustment") { }
+
+        public Result LoadAdjustmentDetails(ArrayList adjustmentKeys, ref DataTable table) { return LoadDetails(adjustmentKeys, ref table); }
+
+        public Result LoadAdjustmentDetailsForLineItem(ArrayList adjustmentKeys, ref DataTable table) { return LoadDetails(adjustmentKeys, ref table); }
+    }
+
+    public class DepositAdjustmentCollection : AdjustmentRecordCollection<DepositAdjustment>, IDepositAdjustmentCollection
+    {
+        public DepositAdjustmentCollection() : base("DepositAdjustment") { }
+
+        public Result LoadDepositAdjustmentDetailsForLineItem(ArrayList adjustmentKeys, ref DataTable table) { return LoadDetails(adjustmentKeys, ref table); }
+
+        public Result LoadDepositAdjustmentDetails(ArrayList adjustmentKeys, ref DataTable table) { return LoadDetails(adjustmentKeys, ref table); }
     }
 
     public class DepositCharge : Record, IDepositCharge

@@ -38,6 +38,7 @@ public class ViewerRuleTests
     [InlineData("1007", "tabPageSummary tabPageLineItem tabPagePenaltyTable")]
     [InlineData("1008", "tabPageSummary tabPageLineItem")]
     [InlineData("1009", "tabPageSummary")]
+    [InlineData("1013", "tabPageSummary")]
     public void EachSetupType_GetsItsTabControl(string key, string tabPages)
     {
         m_viewer.Open(key);
@@ -146,6 +147,10 @@ public class ViewerRuleTests
         Assert.Equal("$35.00", m_viewer.Value("ebApplied602"));
         Assert.Equal("$5.00", m_viewer.Value("ebOther602"));
         Assert.Equal("($20.00)", m_viewer.Value("ebRemainingBalance602"));
+        m_viewer.Open("1013");
+        Assert.Contains("Applied", m_viewer.Text("lblStatusTemplate"));
+        Assert.Equal("($20.00)", m_viewer.Value("ebApplied610"));
+        Assert.Equal("($20.00)", m_viewer.Value("ebRemainingBalance610"));
         m_viewer.Open("1005");
         Assert.Contains("Unpaid", m_viewer.Text("lblStatusTemplate"));
         Assert.Equal("12.00", m_viewer.Text("lblPrincipalChargeAmount"));
