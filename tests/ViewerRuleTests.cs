@@ -157,6 +157,16 @@ public class ViewerRuleTests
     }
 
     [Fact]
+    public void SummaryOfASurcharge_ListsTheLineItemsOfTheBillItIsLinkedTo()
+    {
+        m_viewer.Open("1014");
+        Assert.Contains("<table id=\"grdSurcharge\" title=\"Surcharge\">", m_viewer.Page);
+        Assert.Contains("<tr><td>1001</td><td>USE</td><td>90.00</td></tr>", m_viewer.Page);
+        Assert.Contains("<tr><td>1010</td><td>USE</td><td>30.00</td></tr>", m_viewer.Page);
+        Assert.DoesNotContain("<td>1011</td>", m_viewer.Page);
+    }
+
+    [Fact]
     public void CalculationsTab_OfAOneOffCharge_ShowsUnitsTimesRatesAndItsCharges()
     {
         m_viewer.Open("1003").Do("click", "tabPageCalculation");
