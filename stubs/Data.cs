@@ -81,11 +81,7 @@ namespace Welririx.Core.Data
 
         public static double Dbl(DataRow row, string column) { return (double)Dec(row, column); }
 
-        public static decimal Dec(DataRow row, string column)
-        {
-            decimal value;
-            return decimal.TryParse(Str(row, column), NumberStyles.Any, CultureInfo.InvariantCulture, out value) ? value : 0m;
-        }
+        public static decimal Dec(DataRow row, string column) { return Converter.ConvertToDecimal(Str(row, column)); }
 
         public static bool Bool(DataRow row, string column)
         {

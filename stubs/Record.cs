@@ -61,14 +61,8 @@ namespace Welririx.Core.Business
         protected bool Bool(string column) { return Database.Bool(Row, column); }
         protected DateTime Date(string column) { return Database.Date(Row, column); }
         protected T Enum<T>(string column) where T : struct { return Database.Enum<T>(Row, column); }
-        protected int Key { get { return (int)Parse(m_key); } }
-        protected long LongKey { get { return (long)Parse(m_key); } }
-
-        private static decimal Parse(string text)
-        {
-            decimal value;
-            return decimal.TryParse(text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : 0m;
-        }
+        protected int Key { get { return Converter.CastToInt(m_key); } }
+        protected long LongKey { get { return Converter.CastToLong(m_key); } }
 
         /// <summary>The object the column refers to; an empty reference is the unknown row, key 1.</summary>
         protected T Ref<T>(string column) where T : Record, new()
