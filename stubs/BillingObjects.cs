@@ -454,20 +454,27 @@ namespace Welririx.Billing
         }
     }
 
-    public class AccountTransactionCollection : RecordCollection<AccountTransaction>, IAccountTransactionCollection
+    /// <summary>The transactions of the line item the collection belongs to, from the table of T.</summary>
+    public abstract class LineItemTransactionCollection<T> : RecordCollection<T> where T : Record, new()
     {
+        private readonly string m_table;
         private readonly long m_lineItemKey;
 
-        public AccountTransactionCollection() { }
-
-        internal AccountTransactionCollection(long lineItemKey)
+        protected LineItemTransactionCollection(string table, long lineItemKey)
         {
+            m_table = table;
             m_lineItemKey = lineItemKey;
             Load();
         }
 
-        /// <summary>The transactions of the line item the collection belongs to.</summary>
-        public Result Load() { return Fill(Database.Rows("AccountTransaction", "LineItemKey", m_lineItemKey)); }
+        public Result Load() { return Fill(Database.Rows(m_table, "LineItemKey", m_lineItemKey)); }
+    }
+
+    public class AccountTransactionCollection : LineItemTransactionCollection<AccountTransaction>, IAccountTransactionCollection
+    {
+        public AccountTransactionCollection() : this(0) { }
+
+        internal AccountTransactionCollection(long lineItemKey) : base("AccountTransaction", lineItemKey) { }
 
         public decimal GetSumTransactionsForLineItem() { return Items.Sum(t => t.Amount); }
 
@@ -508,19 +515,11 @@ namespace Welririx.Billing
         public IDepositCharge DepositCharge { get { return Ref<DepositCharge>("DepositChargeKey"); } }
     }
 
-    public class DepositTransactionCollection : RecordCollection<DepositTransaction>, IDepositTransactionCollection
+    public class DepositTransactionCollection : LineItemTransactionCollection<DepositTransaction>, IDepositTransactionCollection
     {
-        private readonly long m_lineItemKey;
+        public DepositTransactionCollection() : this(0) { }
 
-        public DepositTransactionCollection() { }
-
-        internal DepositTransactionCollection(long lineItemKey)
-        {
-            m_lineItemKey = lineItemKey;
-            Load();
-        }
-
-        public Result Load() { return Fill(Database.Rows("DepositTransaction", "LineItemKey", m_lineItemKey)); }
+        internal DepositTransactionCollection(long lineItemKey) : base("DepositTransaction", lineItemKey) { }
     }
 
     public class Dispute : Record, IDispute
