@@ -233,8 +233,8 @@ namespace Welririx.Billing
 
             if (result.IsSuccess)
             {
-                // The STATUS group area is created only when a status was chosen. In the multi-row
-                // branch each row builds its own area, so it does not depend on this one.
+                // The STATUS group area is created only when a status was chosen. Without it, and in
+                // the multi-row branch, each row builds its own area, so it does not depend on this one.
                 if (sProcessingStatus != NullDefault.StringDefault)
                 {
                     result += CreateDynamicGroupArea(p_objDynamicGUI, "gaSummaryAdjustmentStatus", "32x32_PaymentStatus.gif", "STATUS");
@@ -246,10 +246,10 @@ namespace Welririx.Billing
                 {
                     if (result.IsSuccess)
                     {
-                        // With a single adjustment row, its status lines go straight into the
-                        // shared "gaSummaryAdjustmentStatus" area, so no extra group area is
-                        // created for it.
-                        if (p_dTableAdjustment.Rows.Count == 1) // do not need to create another group area
+                        // With a single adjustment row and a chosen status, its status lines go
+                        // straight into the shared "gaSummaryAdjustmentStatus" area, so no extra
+                        // group area is created for it.
+                        if (p_dTableAdjustment.Rows.Count == 1 && sProcessingStatus != NullDefault.StringDefault) // do not need to create another group area
                         {
                             if (result.IsSuccess && Converter.CastToString(adjustmentRow["gcStatus"]) != NullDefault.StringDefault)
                             {
@@ -271,7 +271,7 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            // With several rows, each adjustment gets its own untitled group area
+                            // Otherwise each adjustment gets its own untitled group area
                             // under the swap summary area. The area name carries the adjustment
                             // key so the names stay unique across rows.
                             p_objDynamicGUI.SetParent(m_SWAP_SUMMARYGroupArea);

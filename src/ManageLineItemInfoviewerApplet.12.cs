@@ -68,7 +68,7 @@ namespace Welririx.Billing
             if (result.IsSuccess)
             {
                 // The group area is created only when a status was chosen. The single-row branch
-                // below still parents to that group area, so it must exist by then.
+                // below parents to that group area only when it exists.
                 if (strDepositAdjustmentStatus != NullDefault.StringDefault)
                 {
                     result += CreateDynamicGroupArea(p_objDynamicGUI, "gaSummaryDepositAdjustmentStatus", "32x32_PaymentStatus.gif", "STATUS");
@@ -81,10 +81,10 @@ namespace Welririx.Billing
                 {
                     if (result.IsSuccess)
                     {
-                        // With one adjustment, its approval details go straight into the status
-                        // group area. With several, each gets its own group area whose ID ends in
-                        // its adjustment key, so the control IDs stay unique.
-                        if (p_dTableDepositAdjustment.Rows.Count == 1)
+                        // With one adjustment and a chosen status, its approval details go straight
+                        // into the status group area. Otherwise each gets its own group area whose
+                        // ID ends in its adjustment key, so the control IDs stay unique.
+                        if (p_dTableDepositAdjustment.Rows.Count == 1 && strDepositAdjustmentStatus != NullDefault.StringDefault)
                         {
                             if (result.IsSuccess)
                             {
@@ -240,9 +240,7 @@ namespace Welririx.Billing
 
                             if (ebApplied != null)
                             {
-                                // The applied box shows the credit amount, the same source as the
-                                // credit box above.
-                                ebApplied.Text = Converter.CastToString(dRow["gcCreditAmount"]);
+                                ebApplied.Text = Converter.CastToString(dRow["gcAppliedAmount"]);
                                 ebApplied.ID = "ebApplied" + Converter.CastToString(dRow["gcAdjustmentKey"]);
                             }
                         }

@@ -149,11 +149,18 @@ public class ViewerRuleTests
         Assert.Equal("($20.00)", m_viewer.Value("ebRemainingBalance602"));
         m_viewer.Open("1013");
         Assert.Contains("Applied", m_viewer.Text("lblStatusTemplate"));
-        Assert.Equal("($20.00)", m_viewer.Value("ebApplied610"));
+        Assert.Equal("$0.00", m_viewer.Value("ebApplied610"));
         Assert.Equal("($20.00)", m_viewer.Value("ebRemainingBalance610"));
         m_viewer.Open("1005");
         Assert.Contains("Unpaid", m_viewer.Text("lblStatusTemplate"));
         Assert.Equal("12.00", m_viewer.Text("lblPrincipalChargeAmount"));
+        foreach (string key in new[] { "1006", "1013" })
+        {
+            m_viewer.Open(key, Viewer.Set("Adjustment", "602", "IsFullyPaid", "N") + Viewer.Set("Adjustment", "602", "Status", "Approved")
+                + Viewer.Set("DepositAdjustment", "610", "IsFullyPaid", "N") + Viewer.Set("DepositAdjustment", "610", "Status", "Approved"));
+            Assert.Contains("Approved", m_viewer.Text("lblApprovalStatus" + (key == "1006" ? "602" : "610")));
+            Assert.Equal("== result: Success", m_viewer.Result);
+        }
     }
 
     [Fact]
