@@ -186,11 +186,12 @@ namespace Welririx.Billing
                 fee.ApplicationFeeKey = applicationFeeKey;
 
                 //load fee to Fee Component.
-                retVal += fee.LoadByKey();
+                Result feeResult = fee.LoadByKey();
+                retVal += feeResult;
 
-                // retVal accumulates across iterations, so one failed load also stops the rows for
-                // every later fee.
-                if (retVal.IsSuccess && !retVal.IsNoDataFound)
+                // Only this fee's load decides its row, so one failed load does not stop the rows
+                // for later fees.
+                if (feeResult.IsSuccess && !feeResult.IsNoDataFound)
                 {
                     p_dynamicGUI.SetParent("gaSummaryOtherInformation");
                     // The key is part of the template and label IDs so that several fees stay
@@ -371,9 +372,9 @@ namespace Welririx.Billing
             // Weighted-distribution rounding: the difference between the stored line item amount
             // and ActualAmount * neededVariant / VariantActualAmount, rounded to cents. Example:
             // actual 40, neededVariant 90, VariantActualAmount 120 gives 30; a stored amount of
-            // 30.01 leaves 0.01. A zero VariantActualAmount makes this decimal division throw
-            // DivideByZeroException.
-            decimal roundingAmount = Math.Round(lineItem.LineItemAmount - ((lineItem.ActualAmount * (neededVariant)) / currentBill.VariantActualAmount), 2);
+            // 30.01 leaves 0.01. Equal distribution replaces it below, so it is not worked out
+            // there, where offsetting actuals can sum VariantActualAmount to zero.
+            decimal roundingAmount = usedEqualDistribution ? 0 : Math.Round(lineItem.LineItemAmount - ((lineItem.ActualAmount * (neededVariant)) / currentBill.VariantActualAmount), 2);
 
             if (usedEqualDistribution)
             {

@@ -76,6 +76,12 @@ namespace Welririx.Billing
                 {
                     penaltyAmount = stage.PenaltyAmount;
 
+                    // Any stage with daily days shows the daily number column.
+                    if (stage.DailyNumberOfDays > 0)
+                    {
+                        tempShowDailyNumber = true;
+                    }
+
                     // The values must follow the column order set in
                     // CreateSchemaForPenaltyStageDataTable; the charge column holds the flat
                     // amount when it is above zero, otherwise the penalty percentage.
@@ -300,7 +306,7 @@ namespace Welririx.Billing
                     // Sums the transaction amounts of type 3 for this penalty key from the penalty
                     // transactions kept in page state; the pager must have been stored there
                     // before this runs.
-                    penaltyTranAmount = dtPenaltyTransaction.Tables[0].Compute("Sum(TRANAMT)", "PENALTYKEY = " + penaltyKey + "AND TRANSACTIONTYPE =" + 3);
+                    penaltyTranAmount = dtPenaltyTransaction.Tables[0].Compute("Sum(TRANAMT)", "PENALTYKEY = " + penaltyKey + " AND TRANSACTIONTYPE =" + 3);
 
                     p_objDynamicGUI.SetParent("gaSummaryOtherInformation");
 

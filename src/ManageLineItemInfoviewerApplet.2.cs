@@ -364,13 +364,13 @@ namespace Welririx.Billing
 			if((args.Length > 0) && (Converter.CastToString(args[0]).Equals("Yes")))
 			{
 				ILineItem lineItem = base.CompList.GetByID("LineItem") as ILineItem ;
-				// The confirmed penalize action opens the one-off applet with the PenaltyExemption
+				// The confirmed penalize action opens the one-off applet with the OneOffPenalty
 				// run type and today's date.
 				rsltFinal+= CallChildApplet(
 					m_ONEOFFPROJECTED_PENALTY,
 					new EventDelegate(OnLineItemPenaltyPopupClose), 
 					lineItem,
-					PenaltyRunType.PenaltyExemption,
+					PenaltyRunType.OneOffPenalty,
 					ServerApplication.GetDateNow());
 			}
 

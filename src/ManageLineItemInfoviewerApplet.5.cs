@@ -93,9 +93,7 @@ namespace Welririx.Billing
 
                         dynamicGUI.SetParent("ttQuatityFieldTitle" + accountQuantityField.AccountQuantityFieldKey);
 
-                        // This label ID has no key suffix, so it is the same for every quantity
-                        // field on the account.
-                        result += dynamicGUI.AddLabel("lblQuatityFieldTitle", Converter.CastToString(accountQuantityField.QuantityField.Title), NullDefault.StringDefault, true);
+                        result += dynamicGUI.AddLabel("lblQuatityFieldTitle" + accountQuantityField.AccountQuantityFieldKey, Converter.CastToString(accountQuantityField.QuantityField.Title), NullDefault.StringDefault, true);
 
                         foreach (IAccountQuantityItem accountQuantityItem in accountQuantityField.AccountQuantityItems)
                         {

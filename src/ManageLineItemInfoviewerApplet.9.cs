@@ -283,10 +283,15 @@ namespace Welririx.Billing
       result += SwapView(GetDecoratedName(l_strID),
       PagePath + "/LineItemInfoviewerRateTableTabGridSwap.ascx");
 
+      if (p_objLineItemRate.CalculationDetail.RateTableDetail == null)
+      {
+        result += new Result(this, 2, ResultSeverity.Error, "NULL RateTableDetail component in Complist in RenderRateTableGridSection().");
+      }
+
       if (result.IsSuccess)
       {
         string l_strEffectiveDate = NullDefault.StringDefault;
-        if (p_objLineItemRate.CalculationDetail.RateTableDetail.RateTableSetup.EffectiveDate !=
+        if (p_objLineItemRate.CalculationDetail.RateTableDetail.EffectiveDate !=
             NullDefault.DateTimeDefault)
         {
           l_strEffectiveDate =

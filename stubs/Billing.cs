@@ -48,7 +48,7 @@ namespace Welririx.Billing
         Penalty = Penalizer
     }
 
-    public enum PenaltyRunType { PenaltyExemption, ProjectPenalty, WaivePenalty }
+    public enum PenaltyRunType { OneOffPenalty, ProjectPenalty, WaivePenalty }
 
     public enum ServiceDefinitionAssetType { None, Flat, Garbage, NoAsset, NotApplicable, Quantity, WaterConsumption }
 

@@ -34,6 +34,9 @@ public class ViewerJobTests
         m_viewer.Open("1001");
         Assert.Equal("$90.00", m_viewer.Text("lblPrincipalChargeAmount"));
         Assert.Contains("Unpaid", m_viewer.Text("lblStatus"));
+        m_viewer.Open("1001", Viewer.Set("AccountService", "20", "AssetType", "Quantity"));
+        Assert.Equal("Bins", m_viewer.Text("lblQuatityFieldTitle21"));
+        Assert.Equal("Carts", m_viewer.Text("lblQuatityFieldTitle22"));
     }
 
     [Fact]
@@ -68,6 +71,10 @@ public class ViewerJobTests
         Assert.Contains("<td><a id=\"gcRateCode_1601\" event=\"OnClickRateCode\">RC-1</a></td><td>2/1/2026</td><td>36.00</td>", m_viewer.Page);
         m_viewer.Do("click", "gcRateCode_1601");
         Assert.Contains("CallChildApplet Welririx.Resources.RateTable.ManageRateTableDetailApplet(1601)", m_viewer.Page);
+        m_viewer.Open("1002", Viewer.Set("LineItem", "1002", "IsVariant", "true") + Viewer.Set("LineItem", "1002", "ActualAmount", "-5.00")
+            + Viewer.Set("LineItem", "1001", "IsVariant", "true") + Viewer.Set("LineItem", "1001", "ActualAmount", "5.00")).Do("click", "tabPageRateTable");
+        Assert.True(m_viewer.Has("lblShowWork"));
+        Assert.Equal("== result: Success", m_viewer.Result);
     }
 
     [Fact]
@@ -90,6 +97,8 @@ public class ViewerJobTests
         Assert.Contains("Minimum Charge", m_viewer.Text("lblMinMaxCharge1001"));
         Assert.Contains("<td>Once</td><td>30</td><td>4</td><td>90.00</td><td>4.00</td><td>980</td></tr>", m_viewer.Page);
         Assert.DoesNotContain("gcDailyNumber", m_viewer.Page);
+        m_viewer.Open("1007", Viewer.Set("LineItemPenaltyStage", "980", "DailyNumberOfDays", "3")).Do("click", "tabPagePenaltyTable");
+        Assert.Contains("<th>gcDailyNumber</th>", m_viewer.Page);
     }
 
     [Fact]
@@ -122,7 +131,7 @@ public class ViewerJobTests
         m_viewer.Open("1001").Do("click", "lblPenalizeLineItem");
         Assert.Contains("QuestionBox: Run a One-Off Penalty run for this line item? answers to OnConfirmPenalize", m_viewer.Page);
         m_viewer.Do("answer", "Yes");
-        Assert.Contains("CallChildApplet Welririx.Billing.PenaltyRunOneOffApplet(LineItem 1001, PenaltyExemption, ", m_viewer.Page);
+        Assert.Contains("CallChildApplet Welririx.Billing.PenaltyRunOneOffApplet(LineItem 1001, OneOffPenalty, ", m_viewer.Page);
     }
 
     [Fact]
