@@ -74,7 +74,7 @@ namespace Welririx.Billing
             else
             {
                 const string errStr = "NULL Dispute object in COMPLIST OnClickDisputeCode().";
-                objResult += new Result(this, 2, ResultSeverity.Error, errStr);
+                objResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, errStr);
             }
 
             return objResult;
@@ -94,7 +94,7 @@ namespace Welririx.Billing
             else
             {
                 const string errStr = "NULL Dispute object in COMPLIST in OnClickEmployeeInfoViewer().";
-                objResult += new Result(this, 2, ResultSeverity.Error, errStr);
+                objResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, errStr);
             }
 
             return objResult;
@@ -407,13 +407,13 @@ namespace Welririx.Billing
                 else
                 {
                     const string errStr = "Failed operation Load Disputed Bill Item in CheckForBillDispute().";
-                    objResult += new Result(this, 4, ResultSeverity.Error, errStr);
+                    objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, errStr);
                 }
             }
             else
             {
                 const string errStr = "NULL DisputeCollection object in CheckForBillDispute().";
-                objResult += new Result(this, 2, ResultSeverity.Error, errStr);
+                objResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, errStr);
             }
             return objResult;
         }
@@ -443,7 +443,7 @@ namespace Welririx.Billing
             }
             catch (Exception objException)
             {
-                objResult += new Result(this, 4, ResultSeverity.Error, objException.Message);
+                objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, objException.Message);
             }
 
             return objResult;
@@ -602,7 +602,7 @@ namespace Welririx.Billing
             catch (Exception objException)
             {
                 var strMessage = objException.Message;
-                objResult += new Result(this, 4, ResultSeverity.Error, strMessage);
+                objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, strMessage);
             }
             return objResult;
         }
@@ -696,7 +696,7 @@ namespace Welririx.Billing
             catch (Exception objException)
             {
                 var strMessage = objException.Message;
-                objResult += new Result(this, 4, ResultSeverity.Error, strMessage);
+                objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, strMessage);
             }
 
             return objResult;
@@ -775,14 +775,14 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            objResult += new Result(this, 3, ResultSeverity.Error,
+                            objResult += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
                                 "Load failed on LineItem Penalty Collection object in GetLineItemBalances()");
                         }
                     }
                 }
                 else
                 {
-                    objResult += new Result(this, 2, ResultSeverity.Error,
+                    objResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                         "Null AccountTransactionCollection object in GetLineItemBalances()");
                 }
             }
@@ -816,7 +816,7 @@ namespace Welririx.Billing
             }
             catch (Exception exception)
             {
-                result += new Result(this, 4, ResultSeverity.Error, exception.Message);
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, exception.Message);
             }
 
             return result;
@@ -904,7 +904,7 @@ namespace Welririx.Billing
             else
             {
                 const string errStr = "NULL LineItem Collection Component in PopulateLinkedLIsGrid().";
-                objResult += new Result(this, 2, ResultSeverity.Error, errStr);
+                objResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, errStr);
             }
             return objResult;
         }

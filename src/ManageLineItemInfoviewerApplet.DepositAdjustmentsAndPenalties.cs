@@ -323,9 +323,9 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    // A missing collection is reported as an error with code 2, and no
+                    // A missing collection is reported as a NULLComponent error, and no
                     // per-adjustment details are shown.
-                    result += new Result(this, 2L, ResultSeverity.Error, "NULL Deposit Adjustment Collection object in RenderLineItemDebitDepositAdjustmentInformationSection().");
+                    result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL Deposit Adjustment Collection object in RenderLineItemDebitDepositAdjustmentInformationSection().");
                 }
             }
             return result;
@@ -376,23 +376,23 @@ namespace Welririx.Billing
                             }
                             else
                             {
-                                result += new Result(this, 0L, ResultSeverity.Error, " Adjustment Grid Not found in PopulateCreditDepositAdjustmentGrid()");
+                                result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, " Adjustment Grid Not found in PopulateCreditDepositAdjustmentGrid()");
                             }
                         }
                         else
                         {
-                            result += new Result(this, 4L, ResultSeverity.Error, "GetAppliedAmountAgainstDepositAdjustment method has failed in PopulateCreditDepositAdjustmentGrid()");
+                            result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "GetAppliedAmountAgainstDepositAdjustment method has failed in PopulateCreditDepositAdjustmentGrid()");
                         }
                     }
                 }
                 else
                 {
-                    result += new Result(this, 4L, ResultSeverity.Error, "LoadAdjustmentDetails method has failed in PopulateCreditDepositAdjustmentGrid()");
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "LoadAdjustmentDetails method has failed in PopulateCreditDepositAdjustmentGrid()");
                 }
             }
             else
             {
-                result += new Result(this, 2L, ResultSeverity.Error, "Null Deposit Adjustment Object in PopulateCreditDepositAdjustmentGrid()");
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null Deposit Adjustment Object in PopulateCreditDepositAdjustmentGrid()");
             }
             return result;
         }
@@ -514,7 +514,7 @@ namespace Welririx.Billing
             }
             catch (Exception ex)
             {
-                result += new Result(this, 4L, ResultSeverity.Error, ex.Message);
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, ex.Message);
             }
             return result;
         }
@@ -576,7 +576,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result += new Result(this, 2L, ResultSeverity.Error, "Component RefundItem collection is null in RenderLineItemRefundDetails()");
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Component RefundItem collection is null in RenderLineItemRefundDetails()");
             }
 
             return result;
@@ -632,7 +632,7 @@ namespace Welririx.Billing
                         }
                         catch (Exception ex)
                         {
-                            result += new Result(this, 4L, ResultSeverity.Error, ex.Message);
+                            result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, ex.Message);
                         }
 
                         dynamicGUI.SetParent("ttPenaltyAmountSummary");
@@ -642,7 +642,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result += new Result(this, 0L, ResultSeverity.Error, "Group Area not Found  in RenderPenaltyTableTab().");
+                result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Group Area not Found  in RenderPenaltyTableTab().");
             }
             return result;
         }
@@ -688,7 +688,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result += new Result(this, 0L, ResultSeverity.Error, "Penalty Stage Grid Not found in RenderPenaltyStageDetails()");
+                result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Penalty Stage Grid Not found in RenderPenaltyStageDetails()");
             }
 
             return result;

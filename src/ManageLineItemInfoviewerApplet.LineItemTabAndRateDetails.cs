@@ -132,13 +132,13 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    result += new Result(this, 2, ResultSeverity.Error, "NULL LineItem Component in RenderLineItemTab().");
+                    result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL LineItem Component in RenderLineItemTab().");
                 }
 
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error, "Group Area not Found  in RenderSummaryGroupArea().");
+                result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Group Area not Found  in RenderSummaryGroupArea().");
             }
 
             return result;
@@ -184,13 +184,13 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, 2, ResultSeverity.Error, "Not able to allocate memory to Account Transaction Collection object in RenderLineItemTab().");
+                        result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Not able to allocate memory to Account Transaction Collection object in RenderLineItemTab().");
                     }
                 }
             }
             else
             {
-                result += new Result(this, 2, ResultSeverity.Error, "NULL LineItem Component in RenderLineItemTab().");
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL LineItem Component in RenderLineItemTab().");
             }
             return result;
         } // end RenderOther
@@ -319,7 +319,7 @@ namespace Welririx.Billing
                 }
                 catch (Exception ex)
                 {
-                    result += new Result(this, 4, ResultSeverity.Error, 
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                                                                      "Invalid UOM found or other exception: " + ex.Message);
                 }
 

@@ -194,7 +194,7 @@ namespace Welririx.Billing
                 {
                     // A missing adjustment collection is reported as an error rather than
                     // rendering an empty section.
-                    result += new Result(this, 2, ResultSeverity.Error, "NULL Adjustment Collection object in RenderLineItemDebitAdjustmentInformationSection().");
+                    result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL Adjustment Collection object in RenderLineItemDebitAdjustmentInformationSection().");
                 }
             }                        
 
@@ -523,7 +523,7 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            result += new Result(this, 0, ResultSeverity.Error, "One-off grid not Found  in RenderLineItemInformationSection().");
+                            result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "One-off grid not Found  in RenderLineItemInformationSection().");
                         }
                     }
                 }
@@ -553,7 +553,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, 0, ResultSeverity.Error, "Deposit Charge grid not Found  in RenderLineItemInformationSection().");
+                        result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Deposit Charge grid not Found  in RenderLineItemInformationSection().");
                     }
                 }
 
@@ -584,7 +584,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, 0, ResultSeverity.Error, "Group Area not Found  in RenderLineItemInformationSection().");
+                        result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Group Area not Found  in RenderLineItemInformationSection().");
                     }
                 }
 

@@ -337,7 +337,7 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    result += new Result(this, 3, ResultSeverity.Critical,
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Critical,
                                             String.Format("Null Line Item Object in complist in initialLoad()"));
                 }
                 // The tab view is swapped only if loading and section rendering succeeded. A
@@ -349,7 +349,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result += new Result(this, 2, ResultSeverity.Critical,
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Critical,
                                         String.Format("Null Line Item Object in complist in initialLoad()"));
             }
             
@@ -448,7 +448,7 @@ namespace Welririx.Billing
             }
             else
             {
-                res += new Result(this, 2, ResultSeverity.Critical, "NULL Dispute object in CheckForLineItemDispute().");
+                res += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Critical, "NULL Dispute object in CheckForLineItemDispute().");
             }
 
             return res;
@@ -480,7 +480,7 @@ namespace Welririx.Billing
             }
             else
             {
-                res += new Result(this, 2, ResultSeverity.Critical, "NULL LineItem object in AdjustLineItemZero().");
+                res += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Critical, "NULL LineItem object in AdjustLineItemZero().");
             }
 
             return res;
@@ -511,12 +511,12 @@ namespace Welririx.Billing
 
                 if (!res.IsSuccess)
                 {
-                    res += new Result(this, 4, ResultSeverity.Critical, "Display Message failed in DisplayMessage().");
+                    res += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Critical, "Display Message failed in DisplayMessage().");
                 }
             }
             else
             {
-                res += new Result(this, 4, ResultSeverity.Critical, "Unable to read resource file in DisplayMessage().");
+                res += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Critical, "Unable to read resource file in DisplayMessage().");
 
             }
 

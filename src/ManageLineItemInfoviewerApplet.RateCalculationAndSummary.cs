@@ -188,13 +188,13 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, 2L, ResultSeverity.Error, "NULL Payment Component in GetPaymentDetails().");
+                        result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL Payment Component in GetPaymentDetails().");
                     }
                 }
             }
             else
             {
-                result += new Result(this, 2L, ResultSeverity.Error, " Not able to allocate memory to Account Activity Collection object in GetPaymentDetails().");
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, " Not able to allocate memory to Account Activity Collection object in GetPaymentDetails().");
             }
             return result;
         }
@@ -494,7 +494,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, 0L, ResultSeverity.Error, "One-off grid not Found  in RenderSummaryInformationOtherDetails().");
+                        result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "One-off grid not Found  in RenderSummaryInformationOtherDetails().");
                     }
                 }
             }
@@ -636,7 +636,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        result += new Result(this, 2L, ResultSeverity.Error, " Not able to allocate memory to One-off object in RenderSummaryInformationOtherDetails().");
+                        result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, " Not able to allocate memory to One-off object in RenderSummaryInformationOtherDetails().");
                     }
 
                 }

@@ -245,7 +245,7 @@ namespace Welririx.Billing
             }
             else
             {
-                result = result + new Result(this, (long)2,
+                result = result + new Result(this, ResultCodesApplet.NULLComponent,
                                       ResultSeverity.Error,
                                      "NULL RateTableDetail component in Complist in RenderRateTableDetailSecondGroupArea().");
             }

@@ -254,7 +254,7 @@ namespace Welririx.Billing
       }
       else
       {
-        l_result += new Result(this, 2, ResultSeverity.Error, "NULL RateTableDetail component in Complist in RenderRateTableDetailSecondGroupArea().");
+        l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL RateTableDetail component in Complist in RenderRateTableDetailSecondGroupArea().");
       }
 
       return l_result;
@@ -285,7 +285,7 @@ namespace Welririx.Billing
 
       if (p_objLineItemRate.CalculationDetail.RateTableDetail == null)
       {
-        result += new Result(this, 2, ResultSeverity.Error, "NULL RateTableDetail component in Complist in RenderRateTableGridSection().");
+        result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL RateTableDetail component in Complist in RenderRateTableGridSection().");
       }
 
       if (result.IsSuccess)
@@ -326,7 +326,7 @@ namespace Welririx.Billing
 
         catch (Exception l_ex)
         {
-          result += new Result(this, 4, ResultSeverity.Error, l_ex.Message);
+          result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, l_ex.Message);
         }
 
         Welririx.UI.Web.Controls.Grid l_objGrid = FindControl("dgRateInformation") as Grid;
@@ -366,7 +366,7 @@ namespace Welririx.Billing
 
         else
         {
-          result += new Result(this, 0, ResultSeverity.Error,
+          result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
             "Null Gird in RenderRateTableGridSection().");
         }
       }
@@ -577,7 +577,7 @@ namespace Welririx.Billing
               }
               else
               {
-                l_result += new Result(this, 0, ResultSeverity.Error, "Label not Found  in RenderRateTableTab().");
+                l_result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Label not Found  in RenderRateTableTab().");
               }
             }
 
@@ -607,13 +607,13 @@ namespace Welririx.Billing
           }
           else
           {
-            l_result += new Result(this, 2, ResultSeverity.Error, "Null Line Item Object in complist in RenderRateTableDetailSection()");
+            l_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null Line Item Object in complist in RenderRateTableDetailSection()");
           }
         }
       }
       else
       {
-        l_result += new Result(this, 0, ResultSeverity.Error, "Null Group Area in RenderRateTableTab().");
+        l_result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Null Group Area in RenderRateTableTab().");
       }
 
       return l_result;

@@ -491,7 +491,7 @@ namespace Welririx.Billing
                     {
                         // A disputed line item with no dispute component logs only a debug result;
                         // no dispute detail is rendered.
-                        retVal += new Result(this, 2L, ResultSeverity.Debug, "Null Dispute Object in COMPLIST in RenderSummaryStatusSection().");
+                        retVal += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Debug, "Null Dispute Object in COMPLIST in RenderSummaryStatusSection().");
                     }
                 }
             }
@@ -563,12 +563,12 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    retVal += new Result(this, 2L, ResultSeverity.Debug, "NULL LineItem Component in RenderSummaryGroupArea().");
+                    retVal += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Debug, "NULL LineItem Component in RenderSummaryGroupArea().");
                 }
             }
             else
             {
-                retVal += new Result(this, 0L, ResultSeverity.Debug, "Group Area not Found  in RenderSummaryGroupArea().");
+                retVal += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Debug, "Group Area not Found  in RenderSummaryGroupArea().");
             }
 
             return retVal;
@@ -601,7 +601,7 @@ namespace Welririx.Billing
                     }
                     else
                     {
-                        retVal += new Result(this, 2L, ResultSeverity.Debug, "NULL Adjustment Collection object in RenderSummaryTab().");
+                        retVal += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Debug, "NULL Adjustment Collection object in RenderSummaryTab().");
                     }
 
                     if (retVal.IsSuccess)
@@ -664,7 +664,7 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    retVal += new Result(this, 2L, ResultSeverity.Debug, "NULL Deposit Adjustment Collection object in RenderSummaryTab().");
+                    retVal += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Debug, "NULL Deposit Adjustment Collection object in RenderSummaryTab().");
                 }
 
                 if (retVal.IsSuccess)
@@ -724,7 +724,7 @@ namespace Welririx.Billing
             {
                 // Exceptions, including a null transaction collection, become a result carrying
                 // the message instead of being thrown.
-                retVal += new Result(this, 4L, ResultSeverity.Debug, ex.Message);
+                retVal += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Debug, ex.Message);
             }
 
             return retVal;
@@ -767,7 +767,7 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    retVal += new Result(this, 2L, ResultSeverity.Debug, " Not able to allocate memory to Deposit Charge object in RenderDepositDetails().");
+                    retVal += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Debug, " Not able to allocate memory to Deposit Charge object in RenderDepositDetails().");
                 }
             }
             return retVal;
@@ -796,7 +796,7 @@ namespace Welririx.Billing
             }
             catch (Exception ex)
             {
-                retVal += new Result(this, 4L, ResultSeverity.Debug, ex.Message);
+                retVal += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Debug, ex.Message);
             }
             return retVal;
         }
