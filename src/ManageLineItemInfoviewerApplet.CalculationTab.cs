@@ -69,17 +69,17 @@ namespace Welririx.Billing
 
                         result += dynamicGUI.AddLabel("lblGarbageFieldTitle" + accountGarbage.AccountGarbageFieldKey, Converter.CastToString(accountGarbage.GarbageField.Title), NullDefault.StringDefault, true);
 
-                        foreach (IAccountGarbageItem accountGraabageItem in accountGarbage.AccountGarbageItems)
+                        foreach (IAccountGarbageItem accountGarbageItem in accountGarbage.AccountGarbageItems)
                         {
                             dynamicGUI.SetParent("gaSummaryOtherInformation");
 
-                            result += dynamicGUI.AddTextTemplate("ttCapacity" + accountGraabageItem.AccountGarbageItemKey, "{0} {1}", 500, true, "BulletImage.gif");
+                            result += dynamicGUI.AddTextTemplate("ttCapacity" + accountGarbageItem.AccountGarbageItemKey, "{0} {1}", 500, true, "BulletImage.gif");
 
-                            dynamicGUI.SetParent("ttCapacity" + accountGraabageItem.AccountGarbageItemKey);
+                            dynamicGUI.SetParent("ttCapacity" + accountGarbageItem.AccountGarbageItemKey);
 
-                            result += dynamicGUI.AddLabel("lblCapacityLabel" + accountGraabageItem.AccountGarbageItemKey, "&nbsp;&nbsp;" + accountGraabageItem.GarbageItem.Capacity + "&nbsp;" + accountGraabageItem.GarbageItem.CapacityUOM + "&nbsp;Cans:&nbsp;", NullDefault.StringDefault, true);
+                            result += dynamicGUI.AddLabel("lblCapacityLabel" + accountGarbageItem.AccountGarbageItemKey, "&nbsp;&nbsp;" + accountGarbageItem.GarbageItem.Capacity + "&nbsp;" + accountGarbageItem.GarbageItem.CapacityUOM + "&nbsp;Cans:&nbsp;", NullDefault.StringDefault, true);
 
-                            result += dynamicGUI.AddLabel("lblCapacity" + accountGraabageItem.AccountGarbageItemKey, Converter.CastToString(accountGraabageItem.QuantityAtAddress), NullDefault.StringDefault, true);
+                            result += dynamicGUI.AddLabel("lblCapacity" + accountGarbageItem.AccountGarbageItemKey, Converter.CastToString(accountGarbageItem.QuantityAtAddress), NullDefault.StringDefault, true);
                         }
                     }
                 }
@@ -223,21 +223,21 @@ namespace Welririx.Billing
             return result;
 		}
 
-        private Result AddLineItemTextTemplate(DynamicGUI dynamicGui, string textTemplatetId, string labelId, string labelText, string groupAreaId, string toolTip)
+        private Result AddLineItemTextTemplate(DynamicGUI dynamicGui, string textTemplateId, string labelId, string labelText, string groupAreaId, string toolTip)
         {
-            return AddLineItemTextTemplate(dynamicGui, textTemplatetId, labelId, labelText, groupAreaId, toolTip, true);
+            return AddLineItemTextTemplate(dynamicGui, textTemplateId, labelId, labelText, groupAreaId, toolTip, true);
         }
     
         /// <summary>
         /// Adds a single-label text template and then returns the parent to the given group area,
         /// so callers can add several templates in a row without resetting the parent themselves.
         /// </summary>
-        private Result AddLineItemTextTemplate(DynamicGUI dynamicGui, string textTemplatetId, string labelId, string labelText, string groupAreaId, string toolTip, bool showBullet)
+        private Result AddLineItemTextTemplate(DynamicGUI dynamicGui, string textTemplateId, string labelId, string labelText, string groupAreaId, string toolTip, bool showBullet)
         {
             Result result = Result.Success;
     
-            result += dynamicGui.AddTextTemplate(textTemplatetId, "{0}", 400, showBullet);
-            dynamicGui.SetParent(textTemplatetId);
+            result += dynamicGui.AddTextTemplate(textTemplateId, "{0}", 400, showBullet);
+            dynamicGui.SetParent(textTemplateId);
             result += dynamicGui.AddLabel(labelId, labelText, NullDefault.StringDefault, true, DynamicGUI.ControlAlignment.Left, false, 370, toolTip);          
             // Without this reset the next control would be nested inside the template just added.
             dynamicGui.SetParent(groupAreaId);
@@ -406,13 +406,13 @@ namespace Welririx.Billing
                             }
                         }
 
-                        EditBox anEditBox = CreateEditBox("ebAnnual", false, 140, "  Annual Amount", 275, lAnnualFullAmount.ToString(), "Annual Amount specified in rate table.", EditBox.TextFormats.Currency, 2);
+                        EditBox annualEditBox = CreateEditBox("ebAnnual", false, 140, "  Annual Amount", 275, lAnnualFullAmount.ToString(), "Annual Amount specified in rate table.", EditBox.TextFormats.Currency, 2);
 
-                        dynamicGUI.AddEditBox(anEditBox);
+                        dynamicGUI.AddEditBox(annualEditBox);
 
-                        EditBox anEditBox2 = CreateEditBox("ebProratedAnnual", false, 140, "  Prorated Annual Amount", 275, lAnnualProratedAmount.ToString(), "Annual Amount if prorated during the course of a rate change.", EditBox.TextFormats.Currency, 2);
+                        EditBox proratedAnnualEditBox = CreateEditBox("ebProratedAnnual", false, 140, "  Prorated Annual Amount", 275, lAnnualProratedAmount.ToString(), "Annual Amount if prorated during the course of a rate change.", EditBox.TextFormats.Currency, 2);
 
-                        dynamicGUI.AddEditBox(anEditBox2);
+                        dynamicGUI.AddEditBox(proratedAnnualEditBox);
 
                         //Now use existing one for display eqution:
 
@@ -474,19 +474,19 @@ namespace Welririx.Billing
         private Result RenderNormalOneOffChargeTypes(DynamicGUI dynamicGUI, ILineItem lineItem)
         {
             Result result = Result.Success;
-            ArrayList onOffKeys = new ArrayList();
+            ArrayList oneOffChargeKeys = new ArrayList();
 
-            result += GetOneoffChargeKey(lineItem.AccountTransactions, out onOffKeys);
+            result += GetOneoffChargeKey(lineItem.AccountTransactions, out oneOffChargeKeys);
 
             // Nothing is rendered when no one-off charge keys are found; this still counts as
             // success.
-            if (result.IsSuccess && onOffKeys.Count > NullDefault.IntDefault)
+            if (result.IsSuccess && oneOffChargeKeys.Count > NullDefault.IntDefault)
             {
-                IOneoffChargeCollection oneOffCharges = CompList.GetByID(m_OneoffChargeS) as IOneoffChargeCollection;
+                IOneoffChargeCollection oneOffCharges = CompList.GetByID(m_ONEOFFCHARGES) as IOneoffChargeCollection;
 
                 if (oneOffCharges != null)
                 {
-                    result += oneOffCharges.LoadOneoffChargesDetails(onOffKeys);
+                    result += oneOffCharges.LoadOneoffChargesDetails(oneOffChargeKeys);
 
                     if (result.IsSuccess)
                     {
@@ -505,9 +505,9 @@ namespace Welririx.Billing
 
                             // Each box ID includes the charge key so several charges can sit in
                             // the same group area without ID clashes.
-                            EditBox isNull = CreateEditBox("ebAmount" + Converter.CastToString(lOneOffCharge.OneoffChargeKey), false, 56, "  Amount", 128, Converter.CastToString(lOneOffCharge.Amount), lstrTotal, EditBox.TextFormats.Currency, 2);
+                            EditBox amountEditBox = CreateEditBox("ebAmount" + Converter.CastToString(lOneOffCharge.OneoffChargeKey), false, 56, "  Amount", 128, Converter.CastToString(lOneOffCharge.Amount), lstrTotal, EditBox.TextFormats.Currency, 2);
 
-                            result += dynamicGUI.AddEditBox(isNull);
+                            result += dynamicGUI.AddEditBox(amountEditBox);
                         }
                     }
                 }
@@ -561,9 +561,9 @@ namespace Welririx.Billing
                         {
                             lstrTotal = "Total Amount charged ( " + Converter.CastToString(lDepositCharge.Amount) + ") ";
 
-                            EditBox isNull = CreateEditBox("ebAmount" + Converter.CastToString(lDepositCharge.DepositChargeKey), false, 56, "  Amount", 128, Converter.CastToString(lDepositCharge.Amount), lstrTotal, EditBox.TextFormats.Currency, 2);
+                            EditBox amountEditBox = CreateEditBox("ebAmount" + Converter.CastToString(lDepositCharge.DepositChargeKey), false, 56, "  Amount", 128, Converter.CastToString(lDepositCharge.Amount), lstrTotal, EditBox.TextFormats.Currency, 2);
 
-                            result += dynamicGUI.AddEditBox(isNull);
+                            result += dynamicGUI.AddEditBox(amountEditBox);
                         }
                     }
                 }

@@ -779,7 +779,7 @@ namespace Welririx.Billing
 			// The dispute applet gets zero, the line item key, then zero. Here lineItem is read
 			// with no null check, unlike the penalty handlers.
 			rsltFinal += this.CallChildApplet(
-				m_MANAGEDSIPUTEAPPLETMoniker,
+				m_MANAGEDISPUTEAPPLETMoniker,
 				new EventDelegate(OnDisputeClose), 
 				0,
 				lineItem.LineItemKey,

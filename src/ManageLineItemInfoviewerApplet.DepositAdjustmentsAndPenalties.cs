@@ -32,7 +32,7 @@ namespace Welririx.Billing
 {
 	public partial class ManageLineItemInfoviewerApplet : InfoViewerApplet
 	{
-        #region #LineItem SUmmary TAb
+        #region #LineItem Summary Tab
 
         private Result RenderSummaryDepositAdjustmentStatusSection(DynamicGUI p_objDynamicGUI, string p_strLineItemType, DataTable p_dTableDepositAdjustment)
         {
@@ -41,12 +41,12 @@ namespace Welririx.Billing
 
             // Any row still marked not fully paid means at least one adjustment is outstanding. An
             // empty table leaves no such row, so it counts as fully settled.
-            DataRow[] drow = p_dTableDepositAdjustment.Select("gcIsFullyPaid = 'N'");
+            DataRow[] unpaidRows = p_dTableDepositAdjustment.Select("gcIsFullyPaid = 'N'");
 
             // With nothing outstanding, a credit adjustment reads "Applied" and every other type
             // reads "Paid". With something outstanding, only the debit type gets "Unpaid", and
             // other types show no status header.
-            if (drow.Length <= 0)
+            if (unpaidRows.Length <= 0)
             {
                 if (p_strLineItemType.Equals("CreditDepositAdjustmentType"))
                 {
@@ -77,7 +77,7 @@ namespace Welririx.Billing
                     result += CreateDynamicTemplate(p_objDynamicGUI, 500, "StatusTemplate", strDepositAdjustmentStatus);
                 }
 
-                foreach (DataRow drow1 in p_dTableDepositAdjustment.Rows)
+                foreach (DataRow adjustmentRow in p_dTableDepositAdjustment.Rows)
                 {
                     if (result.IsSuccess)
                     {
@@ -88,43 +88,43 @@ namespace Welririx.Billing
                         {
                             if (result.IsSuccess)
                             {
-                                if (Converter.CastToString(drow1["gcStatus"]) != NullDefault.StringDefault)
+                                if (Converter.CastToString(adjustmentRow["gcStatus"]) != NullDefault.StringDefault)
                                 {
                                     p_objDynamicGUI.SetParent("gaSummaryDepositAdjustmentStatus");
-                                    result += CreateDynamicTemplate(p_objDynamicGUI, 500, "ApprovalStatus" + Converter.CastToString(drow1["gcAdjustmentKey"]), Converter.CastToString(drow1["gcStatus"]));
+                                    result += CreateDynamicTemplate(p_objDynamicGUI, 500, "ApprovalStatus" + Converter.CastToString(adjustmentRow["gcAdjustmentKey"]), Converter.CastToString(adjustmentRow["gcStatus"]));
                                 }
                             }
                             if (result.IsSuccess)
                             {
                                 // The unboxing cast throws if gcStatusDate holds DBNull, so the
                                 // table must always carry a DateTime in that column.
-                                if (Converter.CastToString(drow1["gcStatusBy"]) != NullDefault.StringDefault && (DateTime)drow1["gcStatusDate"] != NullDefault.DateTimeDefault)
+                                if (Converter.CastToString(adjustmentRow["gcStatusBy"]) != NullDefault.StringDefault && (DateTime)adjustmentRow["gcStatusDate"] != NullDefault.DateTimeDefault)
                                 {
                                     p_objDynamicGUI.SetParent("gaSummaryDepositAdjustmentStatus");
-                                    result += CreateDynamicTemplate(p_objDynamicGUI, 500, "StatusBy" + Converter.CastToString(drow1["gcAdjustmentKey"]), "Status By " + drow1["gcStatusBy"] + " on " + ((DateTime)drow1["gcStatusDate"]).Date.ToShortDateString());
+                                    result += CreateDynamicTemplate(p_objDynamicGUI, 500, "StatusBy" + Converter.CastToString(adjustmentRow["gcAdjustmentKey"]), "Status By " + adjustmentRow["gcStatusBy"] + " on " + ((DateTime)adjustmentRow["gcStatusDate"]).Date.ToShortDateString());
                                 }
                             }
                         }
                         else
                         {
                             p_objDynamicGUI.SetParent(m_SWAP_SUMMARYGroupArea);
-                            string strDynamic = "gaSummaryDepositAdjustmentStatus" + Converter.CastToString(drow1["gcAdjustmentKey"]);
-                            result += CreateDynamicGroupArea(p_objDynamicGUI, strDynamic, "", "");
+                            string strGaDepositAdjStatus = "gaSummaryDepositAdjustmentStatus" + Converter.CastToString(adjustmentRow["gcAdjustmentKey"]);
+                            result += CreateDynamicGroupArea(p_objDynamicGUI, strGaDepositAdjStatus, "", "");
 
                             if (result.IsSuccess)
                             {
-                                if (Converter.CastToString(drow1["gcStatus"]) != NullDefault.StringDefault)
+                                if (Converter.CastToString(adjustmentRow["gcStatus"]) != NullDefault.StringDefault)
                                 {
-                                    p_objDynamicGUI.SetParent(strDynamic);
-                                    result += CreateDynamicTemplate(p_objDynamicGUI, 500, "ApprovalStatus" + Converter.CastToString(drow1["gcAdjustmentKey"]), Converter.CastToString(drow1["gcStatus"]));
+                                    p_objDynamicGUI.SetParent(strGaDepositAdjStatus);
+                                    result += CreateDynamicTemplate(p_objDynamicGUI, 500, "ApprovalStatus" + Converter.CastToString(adjustmentRow["gcAdjustmentKey"]), Converter.CastToString(adjustmentRow["gcStatus"]));
                                 }
                             }
                             if (result.IsSuccess)
                             {
-                                if (Converter.CastToString(drow1["gcStatusBy"]) != NullDefault.StringDefault && (DateTime)drow1["gcStatusDate"] != NullDefault.DateTimeDefault)
+                                if (Converter.CastToString(adjustmentRow["gcStatusBy"]) != NullDefault.StringDefault && (DateTime)adjustmentRow["gcStatusDate"] != NullDefault.DateTimeDefault)
                                 {
-                                    p_objDynamicGUI.SetParent(strDynamic);
-                                    result += CreateDynamicTemplate(p_objDynamicGUI, 500, "StatusBy" + Converter.CastToString(drow1["gcAdjustmentKey"]), "Status By " + drow1["gcStatusBy"] + " on " + ((DateTime)drow1["gcStatusDate"]).Date.ToShortDateString());
+                                    p_objDynamicGUI.SetParent(strGaDepositAdjStatus);
+                                    result += CreateDynamicTemplate(p_objDynamicGUI, 500, "StatusBy" + Converter.CastToString(adjustmentRow["gcAdjustmentKey"]), "Status By " + adjustmentRow["gcStatusBy"] + " on " + ((DateTime)adjustmentRow["gcStatusDate"]).Date.ToShortDateString());
                                 }
                             }
                         }
@@ -196,14 +196,14 @@ namespace Welririx.Billing
 
                         String lstrUserControlContainerId = "uccSummaryCreditDepositAdjustmentDetailInfo" + Converter.CastToString(dRow["gcAdjustmentKey"]);
 
-                        UserControlContainer uccPaymentTransactionInfo = new UserControlContainer();
-                        uccPaymentTransactionInfo.ID = lstrUserControlContainerId;
-                        uccPaymentTransactionInfo.ResizesToContent = true;
-                        uccPaymentTransactionInfo.FollowsRightEdge = false;
-                        uccPaymentTransactionInfo.FollowsBottomEdge = false;
-                        uccPaymentTransactionInfo.Width = Unit.Pixel(m_HEIGHT_LINEITEM_INFOVIEWERPage);
+                        UserControlContainer uccSummaryDepositAdjustmentDetailInfo = new UserControlContainer();
+                        uccSummaryDepositAdjustmentDetailInfo.ID = lstrUserControlContainerId;
+                        uccSummaryDepositAdjustmentDetailInfo.ResizesToContent = true;
+                        uccSummaryDepositAdjustmentDetailInfo.FollowsRightEdge = false;
+                        uccSummaryDepositAdjustmentDetailInfo.FollowsBottomEdge = false;
+                        uccSummaryDepositAdjustmentDetailInfo.Width = Unit.Pixel(m_HEIGHT_LINEITEM_INFOVIEWERPage);
 
-                        result += p_objDynamicGUI.AddUserContrlContainer(uccPaymentTransactionInfo);
+                        result += p_objDynamicGUI.AddUserContrlContainer(uccSummaryDepositAdjustmentDetailInfo);
 
                         // The swapped user control brings in controls with fixed IDs. Each one is
                         // looked up right after the swap and renamed with the adjustment key, so
@@ -398,7 +398,7 @@ namespace Welririx.Billing
         }
         #endregion        
 
-        #region #LineItem Tab - Penalty Assessments SectIon
+        #region #LineItem Tab - Penalty Assessments Section
         private Result RenderSummaryOtherPenaltyDetails(DynamicGUI p_objDynamicGUI, ILineItem p_objLineItem, int p_iNoOfAffectedLineItems)
         {
             Result result = Result.Success;
@@ -652,7 +652,7 @@ namespace Welririx.Billing
 
         private Result RenderPenaltyStageDetails(DynamicGUI p_objDynamicGUI, 
                                                         long p_iLineItemKey, 
-                                                        DataTable p_dTablePenatlyStage, 
+                                                        DataTable p_dTablePenaltyStage, 
                                                         bool p_bShowDailyNumber)
         {
             Result result = Result.Success;
@@ -684,7 +684,7 @@ namespace Welririx.Billing
                     // Hides the daily number column for this grid instance only.
                     objPenaltyStageGrid.Columns["gcDailyNumber"].Visible = false;
                 }
-                objPenaltyStageGrid.AddData(p_dTablePenatlyStage);
+                objPenaltyStageGrid.AddData(p_dTablePenaltyStage);
             }
             else
             {

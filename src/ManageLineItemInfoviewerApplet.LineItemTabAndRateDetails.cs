@@ -36,7 +36,7 @@ namespace Welririx.Billing
         {
             Result result = Result.Success;
             ILineItem lineItem = CompList.GetByID("LineItem") as ILineItem;
-            string strPendingType = NullDefault.StringDefault; ;
+            string strPendingType = NullDefault.StringDefault;
             // Only the InCollection and WrittenOff pending types produce a label. Any other
             // pending status leaves the string at its default, and the PAYMENT status area is then
             // left out entirely.
@@ -297,8 +297,8 @@ namespace Welririx.Billing
                 }
                 else
                 {
-                    bool unitType = CheckUnitType(lineItemRate.CalculationDetail.UnitOfMeasure);
-                    if (unitType)
+                    bool isAreaUnit = CheckUnitType(lineItemRate.CalculationDetail.UnitOfMeasure);
+                    if (isAreaUnit)
                         uom = "Square Feet";
                     else
                         uom = "Cubic Feet";                    
@@ -444,7 +444,7 @@ namespace Welririx.Billing
         /// <summary>
         /// Can the show rate days.
         /// </summary>
-        /// <param name="lineItemRate">The p_cd.</param>
+        /// <param name="lineItemRate">The line item rate.</param>
         /// <returns></returns>
         private bool CanShowRateDays(ILineItemRate lineItemRate)
         {
@@ -461,7 +461,7 @@ namespace Welririx.Billing
         /// <summary>
         /// Is there a valid Days Between read?
         /// </summary>
-        /// <param name="lineItemRate">The p_cd.</param>
+        /// <param name="lineItemRate">The line item rate.</param>
         /// <returns></returns>
         private bool IsShowDayBetweenReads(ILineItemRate lineItemRate)
         {
@@ -484,9 +484,9 @@ namespace Welririx.Billing
             double factor = NullDefault.DoubleDefault;
             // Area versus volume is decided from the target unit. Both units are then looked up in
             // that same family, so a mismatched pair can throw; the caller catches this.
-            bool unitType = CheckUnitType(p_unitOfMeasure);
+            bool isAreaUnit = CheckUnitType(p_unitOfMeasure);
 
-            if (unitType)
+            if (isAreaUnit)
             {
                 // Converting 1 unit gives the multiplier from the source unit to the target unit.
                 factor = UnitOfMeasure.Convert(1,
@@ -510,7 +510,7 @@ namespace Welririx.Billing
         /// <returns></returns>
         bool CheckUnitType(string p_unitOfMeasure)
         {
-            bool unitType = NullDefault.BoolDefault;
+            bool isAreaUnit = NullDefault.BoolDefault;
             IDictionary dictionary = ServerApplication.UnitsOfMeasureConfig.GetUnits("AREA");
 
             // Matching uses Equals on the dictionary keys, so it is exact and case-sensitive for
@@ -519,11 +519,11 @@ namespace Welririx.Billing
             {
                 if (item.Key.Equals(p_unitOfMeasure))
                 {
-                    unitType = true;
+                    isAreaUnit = true;
                     break;
                 }
             }
-            return unitType;
+            return isAreaUnit;
         } // end CheckUnitType
     } // end ManageLineItemInfoviewerApplet
 }

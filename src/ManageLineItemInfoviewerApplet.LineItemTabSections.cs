@@ -238,8 +238,8 @@ namespace Welririx.Billing
                 // name and rate type. Its total replaces the sum worked out above rather than
                 // adding to it. So rows from 3 + 4 units in the first group give 7 no matter what
                 // the earlier filter summed.
-                List<ILineItemRate> ros = lineItem.LineItemRates.Cast<ILineItemRate>().Where(x => x.CalculationDetail.IsProrateStepsRateChange).GroupBy(x => x.CalculationDetail.RateTableDetail.NodeSource + "_" + x.CalculationDetail.RateTableDetail.NodeName + "_" + x.CalculationDetail.RateTableDetail.RateType.ToString()).FirstOrDefault().ToList();
-                result = ros.Sum(x => isPercentageBased ? x.CalculationDetail.TotalBillableUsage : x.CalculationDetail.ConvertedUnits);
+                List<ILineItemRate> prorateStepRates = lineItem.LineItemRates.Cast<ILineItemRate>().Where(x => x.CalculationDetail.IsProrateStepsRateChange).GroupBy(x => x.CalculationDetail.RateTableDetail.NodeSource + "_" + x.CalculationDetail.RateTableDetail.NodeName + "_" + x.CalculationDetail.RateTableDetail.RateType.ToString()).FirstOrDefault().ToList();
+                result = prorateStepRates.Sum(x => isPercentageBased ? x.CalculationDetail.TotalBillableUsage : x.CalculationDetail.ConvertedUnits);
             }
 
             return result;
@@ -299,7 +299,7 @@ namespace Welririx.Billing
                 string exemptIndicator = NullDefault.StringDefault;
                 string penaltyIndicator = NullDefault.StringDefault;
                 string surchargeIndicator = NullDefault.StringDefault;
-                string lblPenalty = NullDefault.StringDefault;
+                string usageValue = NullDefault.StringDefault;
 
                 // Line item type indicator (Service or Balance forward Based).
                 if (currentLineItem.LineItemSetup.TypeIndicator == LineItemSetupTypeIndicator.ServiceBased)
@@ -369,7 +369,7 @@ namespace Welririx.Billing
                     }
 
                     // Binding quantity sessionvalue placed from WF to grid data.
-                    object sessionValue = this.GetStateValue(m_SVSUMOFOneoffChargeQUANTITIES);
+                    object sessionValue = this.GetStateValue(m_SVSUMOFONEOFFCHARGEQUANTITIES);
 
                     // The quantity sum comes from session state written by the workflow. An empty
                     // string means no quantity row is shown.
@@ -417,10 +417,10 @@ namespace Welririx.Billing
 
                 if (result.IsSuccess)
                 {
-                    if (lblPenalty != NullDefault.StringDefault)
+                    if (usageValue != NullDefault.StringDefault)
                     {
                         dynamicGUI.SetParent("gaLineItemTabInformation");
-                        result += CreateDynamicTemplate(dynamicGUI, 500, "Usage", lblPenalty);
+                        result += CreateDynamicTemplate(dynamicGUI, 500, "Usage", usageValue);
                     }
 
                     if (CurrentUser.HasLicense("Utility Billing") && multiplierValue != NullDefault.StringDefault)
@@ -454,8 +454,8 @@ namespace Welririx.Billing
                     {
                         dynamicGUI.SetParent("gaLineItemTabInformation");
                         dynamicGUI.AddTextTemplateAndLabel("ttFCIABase", "lblFCIABase", "&nbsp;&nbsp; Fixed Charge in Advance", 200, DynamicGUI.ControlIndentation.Child);
-                        Label lblPFCIABase = FindControl("lblFCIABase") as Label;
-                        lblPFCIABase.SetInnerHtml = true;
+                        Label lblFCIABase = FindControl("lblFCIABase") as Label;
+                        lblFCIABase.SetInnerHtml = true;
                     }
 
                     if (CurrentUser.HasLicense("Utility Billing"))

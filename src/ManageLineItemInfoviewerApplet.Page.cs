@@ -152,16 +152,16 @@ namespace Welririx.Billing
         //[#98010]. Commmon code for code for hide rate table tab.
         public void HideRateTabCmd()
         {
-            string aString = GetDecoratedName("tpLineItemInfoviewerTabcontrol");
+            string decoratedTabPaneName = GetDecoratedName("tpLineItemInfoviewerTabcontrol");
             string decorateString = NullDefault.StringDefault;
             if (this.GetStateValue("DecoratorTabpane") != null)
                 decorateString = (string)this.GetStateValue("DecoratorTabpane");
             // This is the prefix before the tab pane name in the decorated name, and it is used to
             // build the decorated id of the rate table tab. The pane name must appear in the
             // decorated name, otherwise IndexOf returns -1 and Substring throws.
-            string mastertPage = aString.Substring(0, aString.IndexOf("tpLineItemInfoviewerTabcontrol")); 
+            string tabPanePrefix = decoratedTabPaneName.Substring(0, decoratedTabPaneName.IndexOf("tpLineItemInfoviewerTabcontrol")); 
 
-            CmdShowTab cmdHideRateTableTab = new CmdShowTab(decorateString + GetDecoratedName("tpLineItemInfoviewerTabcontrol"), mastertPage + m_RATETABLE_Tab, false);
+            CmdShowTab cmdHideRateTableTab = new CmdShowTab(decorateString + GetDecoratedName("tpLineItemInfoviewerTabcontrol"), tabPanePrefix + m_RATETABLE_Tab, false);
             Page.AddCommand(cmdHideRateTableTab);
         }
         private Result RenderCommonLineItemInformationSection(ILineItem lineItem)
@@ -170,22 +170,22 @@ namespace Welririx.Billing
             // All action labels are suppressed when the account is closed, when termination is
             // pending approval, or when the bill is unposted or reversed.
             bool hideLI = (lineItem.Bill.Account.Status == AccountStatus.Closed || lineItem.Bill.Account.Status == AccountStatus.TerminationPendingApproval || !lineItem.Bill.IsPosted || lineItem.Bill.IsReversed);
-            // Despite its name, this flag is true for deposit charges, deposit adjustments and
+            // This flag is true for deposit charges, deposit adjustments and
             // adjustments. When it is true, the adjust and adjust-to-zero actions are withheld.
-            bool isNotDepositTransaction = lineItem.LineItemSetup.TypeIndicator == LineItemSetupTypeIndicator.DepositCharge ||
+            bool isDepositOrAdjustment = lineItem.LineItemSetup.TypeIndicator == LineItemSetupTypeIndicator.DepositCharge ||
                                         lineItem.LineItemSetup.TypeIndicator == LineItemSetupTypeIndicator.DepositAdjustment ||
                                         lineItem.LineItemSetup.TypeIndicator == LineItemSetupTypeIndicator.Adjustment;
 
-            bool isButton1Visible = !hideLI && CurrentUser.HasAccess(accid_ProjectPenalty);
-            bool isButton2Visible = !hideLI && CurrentUser.HasAccess(accid_PenaltyAssessment) && CanPenalize(lineItem);
-            bool isButton3Visible = !hideLI && CurrentUser.HasAccess(accid_WaivePenalty);
-            bool isButton4Visible = !hideLI && !isNotDepositTransaction && CurrentUser.HasAccess(accid_AdjustLineItem);
-            bool isButton5Visible = !hideLI && !isNotDepositTransaction && CurrentUser.HasAccess(accid_AdjustToZero);
-            // The button 7 flag is computed before the button 6 flag because the Dispute action is
+            bool isProjectPenaltyVisible = !hideLI && CurrentUser.HasAccess(accid_ProjectPenalty);
+            bool isPenalizeVisible = !hideLI && CurrentUser.HasAccess(accid_PenaltyAssessment) && CanPenalize(lineItem);
+            bool isWaivePenaltyVisible = !hideLI && CurrentUser.HasAccess(accid_WaivePenalty);
+            bool isAdjustLineItemVisible = !hideLI && !isDepositOrAdjustment && CurrentUser.HasAccess(accid_AdjustLineItem);
+            bool isAdjustToZeroVisible = !hideLI && !isDepositOrAdjustment && CurrentUser.HasAccess(accid_AdjustToZero);
+            // The show-dispute flag is computed before the dispute flag because the Dispute action is
             // offered only when the existing-dispute view is not shown, so at most one of the two
             // appears.
-            bool isButton7Visible = !hideLI && lineItem.PendingType == LineItemPendingStatus.Disputed && CurrentUser.HasAccess(accid_ShowDispute);
-            bool isButton6Visible = !hideLI && !isButton7Visible && CurrentUser.HasAccess(accid_Dispute);
+            bool isShowDisputeVisible = !hideLI && lineItem.PendingType == LineItemPendingStatus.Disputed && CurrentUser.HasAccess(accid_ShowDispute);
+            bool isDisputeVisible = !hideLI && !isShowDisputeVisible && CurrentUser.HasAccess(accid_Dispute);
 
             res += RenderCommonLineItemFYIInformationSection(lineItem);
             if (res.IsSuccess)
@@ -218,39 +218,39 @@ namespace Welririx.Billing
                 // Each visible action takes the next position in order, so the order of these
                 // blocks sets the order of the labels on screen.
                 int labelPosition = 0;
-                if (isButton4Visible)
+                if (isAdjustLineItemVisible)
                 {
                     dgui.AddLabel("lblAdjustLineItem", "Adjust Line Item", true, "Adjust the charge amount of this line item.", "OnClickAdjustLineItem", true, 100, 3, labelPosition);
                     ++labelPosition;
                 }
 
-                if (isButton5Visible)
+                if (isAdjustToZeroVisible)
                 {
                     dgui.AddLabel("lblAdjustLineItemToZero", "Adjust Balance to Zero", true, "Adjust the remaining balance of this line item to zero.", "OnClickAdjustLineItemToZero", true, 230, 3, labelPosition);
                     ++labelPosition;
                 }
-                if (isButton1Visible)
+                if (isProjectPenaltyVisible)
                 {
                     dgui.AddLabel("lblProjectLineItem", "Project Penalty", true, "Run an estimated One-Off Penalty run for this Line Item for any given date.", "OnClickProjectLineItemPenalty", true, 130, 3, labelPosition);
                     ++labelPosition;
                 }
-                if (isButton2Visible)
+                if (isPenalizeVisible)
                 {
                     dgui.AddLabel("lblPenalizeLineItem", "Penalize Line Item", true, "Run a One-Off Penalty run for this Line Item.", "OnClickPenalizeLineItem", true, 130, 3, labelPosition);
                     ++labelPosition;
                 }
-                if (isButton3Visible)
+                if (isWaivePenaltyVisible)
                 {
                     dgui.AddLabel("lblWaivePenalty", "Waive Penalty", true, "Run a Waive Penalty run for this Line Item.", "OnClickWaivePenalty", true, 130, 3, labelPosition);
                     ++labelPosition;
                 }
 
-                if (isButton6Visible)
+                if (isDisputeVisible)
                 {
                     dgui.AddLabel("lblDispute", m_DISPUTE, true, "Dispute this Line Item.", "OnClickDispute", true, 100, 3, labelPosition);
                     ++labelPosition;
                 }
-                else if (isButton7Visible)
+                else if (isShowDisputeVisible)
                 {
                     IDispute disputeLineItem = CompList.GetByID(m_DISPUTE) as IDispute;
 
@@ -338,7 +338,7 @@ namespace Welririx.Billing
                 else
                 {
                     result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Critical,
-                                            String.Format("Null Line Item Object in complist in initialLoad()"));
+                                            "Null Line Item Object in complist in initialLoad()");
                 }
                 // The tab view is swapped only if loading and section rendering succeeded. A
                 // failed load adds a critical result instead.
@@ -350,7 +350,7 @@ namespace Welririx.Billing
             else
             {
                 result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Critical,
-                                        String.Format("Null Line Item Object in complist in initialLoad()"));
+                                        "Null Line Item Object in complist in initialLoad()");
             }
             
              return result;

@@ -256,14 +256,14 @@ namespace Welririx.Billing
         {
             Result result = Result.Success;
 
-            ILineItemPenaltyCollection LineItemPenaltys = NewComponent(m_LINEITEMPENALTYSMoniker, CurrentUser) as ILineItemPenaltyCollection;
+            ILineItemPenaltyCollection lineItemPenalties = NewComponent(m_LINEITEMPENALTYSMoniker, CurrentUser) as ILineItemPenaltyCollection;
 
-            if (LineItemPenaltys != null)
+            if (lineItemPenalties != null)
             {
-                result += LineItemPenaltys.LoadPenalizeLineItems(p_arrPenaltyKey, p_iAccountKey);
+                result += lineItemPenalties.LoadPenalizeLineItems(p_arrPenaltyKey, p_iAccountKey);
                 if (result.IsSuccess)
                 {
-                    foreach (ILineItemPenalty current in LineItemPenaltys)
+                    foreach (ILineItemPenalty current in lineItemPenalties)
                     {
                         // Line item keys are deduplicated the same way, so a line item penalised
                         // by several penalties appears once.
@@ -291,14 +291,14 @@ namespace Welririx.Billing
             return (result);
         }
 
-        private Result RenderPenltyRunDetails(DynamicGUI p_objDynamicGUI, ArrayList p_arrPenaltyKey)
+        private Result RenderPenaltyRunDetails(DynamicGUI p_objDynamicGUI, ArrayList p_arrPenaltyKey)
         {
             Result result = Result.Success;
 
             // If the stored data set is null nothing is rendered and success is returned.
-            DataSet dtPenaltyTransaction = ((DataSetPager)GetStateValue(m_SVPENALTYTRANSACTIONS)).DataSet;
+            DataSet penaltyTransactions = ((DataSetPager)GetStateValue(m_SVPENALTYTRANSACTIONS)).DataSet;
 
-            if (dtPenaltyTransaction != null)
+            if (penaltyTransactions != null)
             {
                 object penaltyTranAmount;
                 foreach (int penaltyKey in p_arrPenaltyKey)
@@ -306,7 +306,7 @@ namespace Welririx.Billing
                     // Sums the transaction amounts of type 3 for this penalty key from the penalty
                     // transactions kept in page state; the pager must have been stored there
                     // before this runs.
-                    penaltyTranAmount = dtPenaltyTransaction.Tables[0].Compute("Sum(TRANAMT)", "PENALTYKEY = " + penaltyKey + " AND TRANSACTIONTYPE =" + 3);
+                    penaltyTranAmount = penaltyTransactions.Tables[0].Compute("Sum(TRANAMT)", "PENALTYKEY = " + penaltyKey + " AND TRANSACTIONTYPE =" + 3);
 
                     p_objDynamicGUI.SetParent("gaSummaryOtherInformation");
 
@@ -329,7 +329,7 @@ namespace Welririx.Billing
         /// Renders, for each line item row, its penalty tables, a node summary and the stage grid
         /// under the penalty swap area.
         /// </summary>
-        private Result RenderPenaltyTableInformation(DynamicGUI p_objDynamicGui, ILineItemPenaltyCollection p_objLineItemPenaltys, DataTable p_dtLineItemKey)
+        private Result RenderPenaltyTableInformation(DynamicGUI p_objDynamicGui, ILineItemPenaltyCollection p_objLineItemPenalties, DataTable p_dtLineItemKey)
         {
             Result result = Result.Success;
             ArrayList alPenaltyTable = new ArrayList();
@@ -338,7 +338,7 @@ namespace Welririx.Billing
             {
                 string sNodeSource = NullDefault.StringDefault;
                 string sNodeType = NullDefault.StringDefault;
-                string sMaximamMinimumCharge = NullDefault.StringDefault;
+                string sMaximumMinimumCharge = NullDefault.StringDefault;
                 string sEffectiveDate = NullDefault.StringDefault;
                 int iNode = NullDefault.IntDefault;
 
@@ -356,29 +356,29 @@ namespace Welririx.Billing
                     // item.
                     ArrayList alPenaltyKeys = (ArrayList)GetStateValue(m_SVPENALTYKEYS);
 
-                    result += p_objLineItemPenaltys.LoadPenaltyLineItems(alPenaltyKeys, lLineItemKey);
+                    result += p_objLineItemPenalties.LoadPenaltyLineItems(alPenaltyKeys, lLineItemKey);
                 }
                 if (result.IsSuccess)
                 {
-                    foreach (ILineItemPenalty p_objLineItemPenalty in p_objLineItemPenaltys)
+                    foreach (ILineItemPenalty objLineItemPenalty in p_objLineItemPenalties)
                     {
                         // Each penalty table is rendered only once per call, even across several
                         // line item rows, because the key list is shared by the whole loop over
                         // rows.
-                        if (!alPenaltyTable.Contains(p_objLineItemPenalty.PenaltyTable.PenaltyTableKey))
+                        if (!alPenaltyTable.Contains(objLineItemPenalty.PenaltyTable.PenaltyTableKey))
                         {
                             //There might to be muliptle Line Item's Line Item Setup for the view in People Aware.Hence checking existance of Line Item Setups
-                            alPenaltyTable.Add(p_objLineItemPenalty.PenaltyTable.PenaltyTableKey);
+                            alPenaltyTable.Add(objLineItemPenalty.PenaltyTable.PenaltyTableKey);
 
-                            string sPenaltyCode = p_objLineItemPenalty.PenaltyTable.PenaltyCode.Code;
-                            int iPenaltyTable = p_objLineItemPenalty.PenaltyTable.PenaltyTableKey;
+                            string sPenaltyCode = objLineItemPenalty.PenaltyTable.PenaltyCode.Code;
+                            int iPenaltyTable = objLineItemPenalty.PenaltyTable.PenaltyTableKey;
 
                             string sEffective = NullDefault.StringDefault;
                             // The default date marks an unset effective date, and then the shorter
                             // two-part template is used instead of the three-part one.
-                            if (p_objLineItemPenalty.PenaltyTable.EffectiveDate != NullDefault.DateTimeDefault)
+                            if (objLineItemPenalty.PenaltyTable.EffectiveDate != NullDefault.DateTimeDefault)
                             {
-                                sEffective = "effective " + p_objLineItemPenalty.PenaltyTable.EffectiveDate.ToShortDateString();
+                                sEffective = "effective " + objLineItemPenalty.PenaltyTable.EffectiveDate.ToShortDateString();
                             }
 
                             //Add Penalty Table Image
@@ -408,7 +408,7 @@ namespace Welririx.Billing
                                     result += p_objDynamicGui.AddLabel("lblPenaltyEffective" + iPenaltyTable, sEffective, NullDefault.StringDefault, false);
                                 }
                             }
-                        } //if (!alPenaltyTable.Contains(p_objLineItemPenalty.PenaltyTable.PenaltyTableKey))
+                        } //if (!alPenaltyTable.Contains(objLineItemPenalty.PenaltyTable.PenaltyTableKey))
 
                         // The node summary (source, daily interest, min/max, effective date) is
                         // taken only from the first penalty of each line item; iNode is reset for
@@ -416,39 +416,39 @@ namespace Welririx.Billing
                         if (iNode == NullDefault.IntDefault)
                         {
 
-                            if (p_objLineItemPenalty.PenaltyTableDetail.NodeSource != NullDefault.StringDefault)
+                            if (objLineItemPenalty.PenaltyTableDetail.NodeSource != NullDefault.StringDefault)
                             {
                                 string sSourceDesc = NullDefault.StringDefault;
 
-                                result += GetPenaltySourceName(p_objLineItemPenalty.PenaltyTableDetail.NodeSource, out sSourceDesc);
+                                result += GetPenaltySourceName(objLineItemPenalty.PenaltyTableDetail.NodeSource, out sSourceDesc);
 
                                 if (result.IsSuccess)
                                 {
-                                    sNodeSource = sSourceDesc + " " + p_objLineItemPenalty.PenaltyTableDetail.NodeName;
+                                    sNodeSource = sSourceDesc + " " + objLineItemPenalty.PenaltyTableDetail.NodeName;
                                 }
                             }
 
-                            if (p_objLineItemPenalty.PenaltyTableDetail.IsDailyInterest)
+                            if (objLineItemPenalty.PenaltyTableDetail.IsDailyInterest)
                             {
                                 sNodeType = "Is Daily Interest";
                             }
                             // The minimum or maximum label is shown only when a limit is set above
                             // zero and the charged amount equals it exactly; when both match, the
                             // maximum check runs second and wins.
-                            if (p_objLineItemPenalty.PenaltyTableDetail.MinAmount > 0
-                                && p_objLineItemPenalty.PenaltyAmount == p_objLineItemPenalty.PenaltyTableDetail.MinAmount)
+                            if (objLineItemPenalty.PenaltyTableDetail.MinAmount > 0
+                                && objLineItemPenalty.PenaltyAmount == objLineItemPenalty.PenaltyTableDetail.MinAmount)
                             {
-                                sMaximamMinimumCharge = "Minimum Charge";
+                                sMaximumMinimumCharge = "Minimum Charge";
                             }
-                            if (p_objLineItemPenalty.PenaltyTableDetail.MaxAmount > 0
-                                && p_objLineItemPenalty.PenaltyAmount == p_objLineItemPenalty.PenaltyTableDetail.MaxAmount)
+                            if (objLineItemPenalty.PenaltyTableDetail.MaxAmount > 0
+                                && objLineItemPenalty.PenaltyAmount == objLineItemPenalty.PenaltyTableDetail.MaxAmount)
                             {
-                                sMaximamMinimumCharge = "Maximum Charge";
+                                sMaximumMinimumCharge = "Maximum Charge";
                             }
 
-                            if (p_objLineItemPenalty.PenaltyTableDetail.EffectiveDate != NullDefault.DateTimeDefault)
+                            if (objLineItemPenalty.PenaltyTableDetail.EffectiveDate != NullDefault.DateTimeDefault)
                             {
-                                sEffectiveDate = "Effective " + p_objLineItemPenalty.PenaltyTableDetail.EffectiveDate.ToShortDateString();
+                                sEffectiveDate = "Effective " + objLineItemPenalty.PenaltyTableDetail.EffectiveDate.ToShortDateString();
                             }
                         }
 
@@ -456,8 +456,8 @@ namespace Welririx.Billing
                         // Every penalty of the line item appends its stages to the same table, so
                         // the stage grid for a line item lists the stages of all its penalties
                         // together.
-                        result += CreatePenaltyStageData(dtPenaltyStage, p_objLineItemPenalty, out showDailyNumber);
-                    }// foreach (ILineItemPenalty p_objLineItemPenalty in p_objLineItemPenaltys)
+                        result += CreatePenaltyStageData(dtPenaltyStage, objLineItemPenalty, out showDailyNumber);
+                    }// foreach (ILineItemPenalty objLineItemPenalty in p_objLineItemPenalties)
 
                     // The detail group area is built only if every step so far succeeded, because
                     // the results are accumulated and a single earlier error stops the rest of the
@@ -482,10 +482,10 @@ namespace Welririx.Billing
                             p_objDynamicGui.SetParent("gaPenaltyDetailInformation" + lLineItemKey);
                             result += CreateDynamicTemplate(p_objDynamicGui, 500, "DailyInterest" + lLineItemKey, sNodeType);
                         }
-                        if (sMaximamMinimumCharge != NullDefault.StringDefault)
+                        if (sMaximumMinimumCharge != NullDefault.StringDefault)
                         {
                             p_objDynamicGui.SetParent("gaPenaltyDetailInformation" + lLineItemKey);
-                            result += CreateDynamicTemplate(p_objDynamicGui, 500, "MinMaxCharge" + lLineItemKey, sMaximamMinimumCharge);
+                            result += CreateDynamicTemplate(p_objDynamicGui, 500, "MinMaxCharge" + lLineItemKey, sMaximumMinimumCharge);
                         }
                         if (sEffectiveDate != NullDefault.StringDefault)
                         {
@@ -515,9 +515,9 @@ namespace Welririx.Billing
             if (result.IsSuccess)
             {
                 GroupArea gaCommonLineItemFYI = FindControl("gaLineItemInformation") as GroupArea;
-                DynamicGUI dynamicGUICommonLAI = new DynamicGUI(gaCommonLineItemFYI);
+                DynamicGUI dynamicGUICommon = new DynamicGUI(gaCommonLineItemFYI);
 
-                dynamicGUICommonLAI.SetParent("gaLineItemInformation");
+                dynamicGUICommon.SetParent("gaLineItemInformation");
 
                 // add number to group
                 string strBillNo = NullDefault.StringDefault;
@@ -525,7 +525,7 @@ namespace Welririx.Billing
                 // the label.
                 strBillNo = "<B>Bill #&nbsp;</B>" + HttpUtility.HtmlEncode(lineItem.Bill.BillNumber);
 
-                result += AddLineItemTextTemplate(dynamicGUICommonLAI, "ttbillNo", "lblBillNo", strBillNo, "gaLineItemInformation", "Bill Number");
+                result += AddLineItemTextTemplate(dynamicGUICommon, "ttbillNo", "lblBillNo", strBillNo, "gaLineItemInformation", "Bill Number");
 
 
                 // add line item code
@@ -543,7 +543,7 @@ namespace Welririx.Billing
                     strlblLineItem += "...";
                 }
 
-                result += AddLineItemTextTemplate(dynamicGUICommonLAI, "ttLineItem", "lblLineItem", "<B>Line Item:&nbsp;</B>" + HttpUtility.HtmlEncode(strlblLineItem), "gaLineItemInformation", strlblLineItemToolTip);
+                result += AddLineItemTextTemplate(dynamicGUICommon, "ttLineItem", "lblLineItem", "<B>Line Item:&nbsp;</B>" + HttpUtility.HtmlEncode(strlblLineItem), "gaLineItemInformation", strlblLineItemToolTip);
 
                 // add print text
                 string strPrintText = lineItem.PrintText;
@@ -563,11 +563,11 @@ namespace Welririx.Billing
                 // number of rows whether or not print text exists.
                 if (strPrintText != NullDefault.StringDefault)
                 {
-                    result += AddLineItemTextTemplate(dynamicGUICommonLAI, "ttPrintText", "lblPrintText", "<B>Print Text:&nbsp;</B>" + HttpUtility.HtmlEncode(strPrintText), "gaLineItemInformation", strlblPrintTextToolTip);
+                    result += AddLineItemTextTemplate(dynamicGUICommon, "ttPrintText", "lblPrintText", "<B>Print Text:&nbsp;</B>" + HttpUtility.HtmlEncode(strPrintText), "gaLineItemInformation", strlblPrintTextToolTip);
                 }
                 else
                 {
-                    result += AddLineItemTextTemplate(dynamicGUICommonLAI, "ttBlank", "lblBlank", "", "gaLineItemInformation", "", false);
+                    result += AddLineItemTextTemplate(dynamicGUICommon, "ttBlank", "lblBlank", "", "gaLineItemInformation", "", false);
                 }
             }
             return result;
@@ -638,17 +638,17 @@ namespace Welririx.Billing
         {
             Result result = Result.Success;
 
-            IDisputeCollection p_objDisputeColl = NewComponent(m_DISPUTESMoniker, CurrentUser) as IDisputeCollection;
+            IDisputeCollection objDisputeColl = NewComponent(m_DISPUTESMoniker, CurrentUser) as IDisputeCollection;
 
-            if (p_objDisputeColl != null)
+            if (objDisputeColl != null)
             {
                 // A dispute on the line item itself takes precedence; only when none exists is a
                 // dispute on the whole bill looked up.
-                result += p_objDisputeColl.LoadDisputedLineItem(p_objLineItem.LineItemKey);
+                result += objDisputeColl.LoadDisputedLineItem(p_objLineItem.LineItemKey);
 
                 if (result.IsSuccess)
                 {
-                    if (p_objDisputeColl.Count > 0)
+                    if (objDisputeColl.Count > 0)
                     {
                         // The target dispute is cleared before copying so no fields from an
                         // earlier dispute remain; it is left untouched when no dispute is found at
@@ -657,22 +657,22 @@ namespace Welririx.Billing
 
                         if (result.IsSuccess)
                         {
-                            result += p_objDispute.CopyFrom(p_objDisputeColl[0]);
+                            result += p_objDispute.CopyFrom(objDisputeColl[0]);
                         }
                     }
                     else
                     {
                         // When neither the line item nor the bill has a dispute, success is
                         // returned with the dispute unchanged.
-                        result += p_objDisputeColl.LoadDisputedBillItem(p_objLineItem.Bill.BillKey);
+                        result += objDisputeColl.LoadDisputedBillItem(p_objLineItem.Bill.BillKey);
 
-                        if (result.IsSuccess && p_objDisputeColl.Count > 0)
+                        if (result.IsSuccess && objDisputeColl.Count > 0)
                         {
                             result += p_objDispute.Clear();
 
                             if (result.IsSuccess)
                             {
-                                result += p_objDispute.CopyFrom(p_objDisputeColl[0]);// if there are more than one collection item for disputes considering just the first one.
+                                result += p_objDispute.CopyFrom(objDisputeColl[0]);// if there are more than one collection item for disputes considering just the first one.
                             }
                         }
                     }

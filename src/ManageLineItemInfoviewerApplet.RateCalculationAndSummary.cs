@@ -37,23 +37,23 @@ namespace Welririx.Billing
             Core.Result result = Core.Result.Success;
             // The children of a rate are those line item rates whose branch points at the parent's
             // rate table detail key.
-            List<ILineItemRate> parentLineItemRate = lineItem.LineItemRates.Cast<ILineItemRate>().Where(x => x.CalculationDetail.RateTableDetail.Branch.RateTableDetailKey == parentRate.CalculationDetail.RateTableDetail.RateTableDetailKey).ToList();
+            List<ILineItemRate> childRates = lineItem.LineItemRates.Cast<ILineItemRate>().Where(x => x.CalculationDetail.RateTableDetail.Branch.RateTableDetailKey == parentRate.CalculationDetail.RateTableDetail.RateTableDetailKey).ToList();
 
-            foreach (ILineItemRate lineItemInfo in parentLineItemRate)
+            foreach (ILineItemRate childRate in childRates)
             {
-                calculationToolTip.Append(GetParentValueType(lineItemInfo));
+                calculationToolTip.Append(GetParentValueType(childRate));
                 // The prorated amount is used when it is above the default. Otherwise the full
                 // amount is shown.
-                if (lineItemInfo.CalculationDetail.ProratedAmount > NullDefault.IntDefault)
-                    calculationToolTip.Append(Converter.CastToString(lineItemInfo.CalculationDetail.ProratedAmount));
+                if (childRate.CalculationDetail.ProratedAmount > NullDefault.IntDefault)
+                    calculationToolTip.Append(Converter.CastToString(childRate.CalculationDetail.ProratedAmount));
                 else
-                    calculationToolTip.Append(Converter.CastToString(lineItemInfo.CalculationDetail.FullAmount));
+                    calculationToolTip.Append(Converter.CastToString(childRate.CalculationDetail.FullAmount));
 
 
                 // Recursion is depth first, so each child's own children are appended directly
                 // after that child's amount. The tooltip reads as one flattened chain, for example
                 // "10 * 2 + 3".
-                result += ProcessParentRate(lineItem, lineItemInfo, ref calculationToolTip);
+                result += ProcessParentRate(lineItem, childRate, ref calculationToolTip);
             }
 
             return result;
@@ -212,13 +212,13 @@ namespace Welririx.Billing
         {
             Result result = Result.Success;
             string sProcessingStatus = NullDefault.StringDefault;
-            DataRow[] logProcessingStatusRows;
+            DataRow[] unpaidRows;
             // Rows still marked gcIsFullyPaid = 'N' decide the overall status. If there are none,
             // a credit adjustment shows "Applied" and any other type shows "Paid". If any remain,
             // only a debit adjustment shows "Unpaid". In every other case the status stays empty
             // and no STATUS area is drawn.
-            logProcessingStatusRows = p_dTableAdjustment.Select("gcIsFullyPaid = 'N'");
-            if (logProcessingStatusRows.Length <= 0)
+            unpaidRows = p_dTableAdjustment.Select("gcIsFullyPaid = 'N'");
+            if (unpaidRows.Length <= 0)
             {
                 if (p_strLineItemType.Equals("CreditAdjustmentType"))
                     sProcessingStatus = "Applied";
@@ -344,11 +344,11 @@ namespace Welririx.Billing
                                 groupAreaInformation.ID = gaOfflineAdjInformation;
                             }
 
-                            EditBox ebOriginalCharges = FindControl("ebCreditAmount") as EditBox;
-                            if (ebOriginalCharges != null)
+                            EditBox ebCreditAmount = FindControl("ebCreditAmount") as EditBox;
+                            if (ebCreditAmount != null)
                             {
-                                ebOriginalCharges.Text = Converter.CastToString(dr["gcCreditAmount"]);
-                                ebOriginalCharges.ID = "ebCreditCharges" + Converter.CastToString(dr["gcAdjustmentKey"]);
+                                ebCreditAmount.Text = Converter.CastToString(dr["gcCreditAmount"]);
+                                ebCreditAmount.ID = "ebCreditCharges" + Converter.CastToString(dr["gcAdjustmentKey"]);
                             }
 
 
@@ -420,7 +420,7 @@ namespace Welririx.Billing
             string strQuantity = NullDefault.StringDefault;
             string bundleType = NullDefault.StringDefault;
             ArrayList chargeKeys = new ArrayList();
-            ArrayList penalized_LineItem_keys = new ArrayList();
+            ArrayList penaltyKeys = new ArrayList();
             int penalizeLineItemsCount = NullDefault.IntDefault;
 
             if (lineItem.LineItemSetup.OneOffTypeIndicator == LineItemSetupOneOffOption.Surcharge)
@@ -445,12 +445,12 @@ namespace Welririx.Billing
             // bill and setup. Only their count is carried on to the penalty details.
             if (lineItemType.Equals("PenaltyType"))
             {
-                result += GetPenaltyKey(lineItem.Bill.BillKey, lineItem.LineItemSetup.LineItemSetupKey, penalized_LineItem_keys);
+                result += GetPenaltyKey(lineItem.Bill.BillKey, lineItem.LineItemSetup.LineItemSetupKey, penaltyKeys);
 
                 if (result.IsSuccess)
                 {
                     ArrayList lineItemKeys = new ArrayList();
-                    result += GetPenalizeLineItemKeys(penalized_LineItem_keys, lineItem.Bill.BillRun.BillRunKey,
+                    result += GetPenalizeLineItemKeys(penaltyKeys, lineItem.Bill.BillRun.BillRunKey,
                         lineItem.Bill.Account.AccountKey, lineItemKeys);
 
                     if (result.IsSuccess)
@@ -465,7 +465,7 @@ namespace Welririx.Billing
                 result += CreateDynamicGroupArea(dynamicGUI, "gaSummaryOtherInformation", "32x32_Bill_Info.gif", "INFORMATION");
 
             if (result.IsSuccess)
-                result += RenderLineItemTemplates(dynamicGUI, lineItemType, strQuantity, ref chargeKeys, ref penalized_LineItem_keys);
+                result += RenderLineItemTemplates(dynamicGUI, lineItemType, strQuantity, ref chargeKeys, ref penaltyKeys);
 
             if (lineItemType.Equals("OneoffChargeType") || lineItemType.Equals("NSFType"))
             {
@@ -616,7 +616,7 @@ namespace Welririx.Billing
                 IOneoffChargeCollection oneoffCharges;
                 if (result.IsSuccess && oneoffChargeKeys.Count > NullDefault.IntDefault)
                 {
-                    oneoffCharges = CompList.GetByID(m_OneoffChargeS) as IOneoffChargeCollection;
+                    oneoffCharges = CompList.GetByID(m_ONEOFFCHARGES) as IOneoffChargeCollection;
                     if (oneoffCharges != null)
                     {
                         result += oneoffCharges.LoadOneoffChargesDetails(oneoffChargeKeys);
@@ -630,7 +630,7 @@ namespace Welririx.Billing
                                 }
                             }
                             // CR2414 for cyclic oneoff charge, Quantity is not null
-                            this.SaveStateValue(m_SVSUMOFOneoffChargeQUANTITIES, qty);
+                            this.SaveStateValue(m_SVSUMOFONEOFFCHARGEQUANTITIES, qty);
                             p_quantity = "Quantity " + Converter.CastToString(qty);
                         }
                     }

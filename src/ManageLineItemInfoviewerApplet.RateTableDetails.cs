@@ -115,21 +115,21 @@ namespace Welririx.Billing
 
             // The step count is read before the null check on RateTableDetail, so it must not
             // depend on that detail.
-            Int32 iStep = lineItemRate.CalculationDetail.NumberOfSteps;
+            Int32 numberOfSteps = lineItemRate.CalculationDetail.NumberOfSteps;
 
 
             if ((lineItemRate.CalculationDetail.RateTableDetail != null))
             {
 
-                decimal totalCause = (decimal)NullDefault.IntDefault;
-                int iiStep = NullDefault.IntDefault;
-                String CompDetails = NullDefault.StringDefault;
+                decimal totalCharges = (decimal)NullDefault.IntDefault;
+                int stepNumber = NullDefault.IntDefault;
+                String chargeDetails = NullDefault.StringDefault;
                 var isTiersProrated = IsTiersProrated(lineItemRate);
                 var iStepCounter = 0;
-                while (iStepCounter < iStep)
+                while (iStepCounter < numberOfSteps)
                 {
-                    iiStep = iStepCounter + 1;
-                    String stepCount = Converter.CastToString(iiStep);
+                    stepNumber = iStepCounter + 1;
+                    String stepCount = Converter.CastToString(stepNumber);
 
                     // Each step row begins again at column 0 so its cells line up under the header
                     // cells.
@@ -137,22 +137,22 @@ namespace Welririx.Billing
 
 
 
-                    EditBox ebquantity = new EditBox();
+                    EditBox ebQuantity = new EditBox();
 
 
-                    var prorateStep = GetProratedStep(iiStep, lineItemRate.CalculationDetail);
-                    var ebValue = GetNonProratedStep(iiStep, lineItemRate.CalculationDetail.RateTableDetail);
+                    var prorateStep = GetProratedStep(stepNumber, lineItemRate.CalculationDetail);
+                    var ebValue = GetNonProratedStep(stepNumber, lineItemRate.CalculationDetail.RateTableDetail);
                     var tooltipValue = ebValue;
-                    var stepUsage = GetStepUsage(iiStep, lineItemRate.CalculationDetail);
-                    decimal stepRate = GetStepRate(iiStep, lineItemRate.CalculationDetail.RateTableDetail);
-                    var radeCalc = stepRate.ToString();
-                    var stepCharge = GetStepCharge(iiStep, lineItemRate.CalculationDetail);
+                    var stepUsage = GetStepUsage(stepNumber, lineItemRate.CalculationDetail);
+                    decimal stepRate = GetStepRate(stepNumber, lineItemRate.CalculationDetail.RateTableDetail);
+                    var stepRateText = stepRate.ToString();
+                    var stepCharge = GetStepCharge(stepNumber, lineItemRate.CalculationDetail);
 
-                    // This message is kept in ttm before any proration text is added, so the
+                    // This message is kept in chargeToolTip before any proration text is added, so the
                     // charge cell always explains usage x rate = charge, rounded to 8 places. Only
                     // the quantity cell gets the proration text.
-                    var toolTipMessage = "Calculated Charge = " + Converter.CastToString(stepUsage) + " x " + radeCalc + " = " + Converter.CastToString(Math.Round(stepCharge, 8));
-                    string ttm = toolTipMessage;
+                    var toolTipMessage = "Calculated Charge = " + Converter.CastToString(stepUsage) + " x " + stepRateText + " = " + Converter.CastToString(Math.Round(stepCharge, 8));
+                    string chargeToolTip = toolTipMessage;
 
 
                     // When steps are prorated, the quantity cell shows the prorated step value and
@@ -186,61 +186,61 @@ namespace Welririx.Billing
 
                     // Control IDs join the rate index (count) with the zero-based step, so they
                     // stay unique across several rate tables on the same page.
-                    ebquantity = CreateEditBox("ebquantity" + count + iStepCounter.ToString(), false, 50, "Step " + stepCount, 140, tooltipValue, toolTipMessage, EditBox.TextFormats.NumberInput2, 4);
+                    ebQuantity = CreateEditBox("ebquantity" + count + iStepCounter.ToString(), false, 50, "Step " + stepCount, 140, tooltipValue, toolTipMessage, EditBox.TextFormats.NumberInput2, 4);
 
 
 
                     if (lineItemRate.DepositCharge.DepositChargeKey == (long)enumDepositChargeDepositChargeKey.PerUsageUnit)
                     {
-                        gaRateDetailTable.PositionedControls.AddAtPosition(ebquantity, iCol, iiStep);
+                        gaRateDetailTable.PositionedControls.AddAtPosition(ebQuantity, iCol, stepNumber);
                         iCol++;
 
 
-                        EditBox ebBilledUsag = CreateEditBox("ebBilledUsag" + count + iStepCounter.ToString(), false, 0, "", 90, stepUsage, "", EditBox.TextFormats.NumberInput2, 4);
-                        gaRateDetailTable.PositionedControls.AddAtPosition(ebBilledUsag, iCol, iiStep);
+                        EditBox ebBilledUsage = CreateEditBox("ebBilledUsag" + count + iStepCounter.ToString(), false, 0, "", 90, stepUsage, "", EditBox.TextFormats.NumberInput2, 4);
+                        gaRateDetailTable.PositionedControls.AddAtPosition(ebBilledUsage, iCol, stepNumber);
                         iCol++;
                     }
                     else
                     {
-                        EditBox ebBilledUsag = CreateEditBox("ebBilledUsag" + count + iStepCounter.ToString(), false, 50, "Step " + stepCount, 140, stepUsage, "", EditBox.TextFormats.NumberInput2, 4);
-                        gaRateDetailTable.PositionedControls.AddAtPosition(ebBilledUsag, iCol, iiStep);
+                        EditBox ebBilledUsage = CreateEditBox("ebBilledUsag" + count + iStepCounter.ToString(), false, 50, "Step " + stepCount, 140, stepUsage, "", EditBox.TextFormats.NumberInput2, 4);
+                        gaRateDetailTable.PositionedControls.AddAtPosition(ebBilledUsage, iCol, stepNumber);
                         iCol++;
                     }
 
 
-                    EditBox ebRate = CreateEditBox("ebRate" + count + iStepCounter.ToString(), false, 0, "", 90, radeCalc, "", EditBox.TextFormats.NumberInput2, 8);
-                    gaRateDetailTable.PositionedControls.AddAtPosition(ebRate, iCol, iiStep);
+                    EditBox ebRate = CreateEditBox("ebRate" + count + iStepCounter.ToString(), false, 0, "", 90, stepRateText, "", EditBox.TextFormats.NumberInput2, 8);
+                    gaRateDetailTable.PositionedControls.AddAtPosition(ebRate, iCol, stepNumber);
                     iCol++;
 
-                    EditBox ebCalculatedCharge = CreateEditBox("ebCalculatedCharge" + count + iStepCounter.ToString(), false, 0, "", 90, stepCharge, ttm, EditBox.TextFormats.NumberInput2, 4);
-                    gaRateDetailTable.PositionedControls.AddAtPosition(ebCalculatedCharge, iCol, iiStep);
+                    EditBox ebCalculatedCharge = CreateEditBox("ebCalculatedCharge" + count + iStepCounter.ToString(), false, 0, "", 90, stepCharge, chargeToolTip, EditBox.TextFormats.NumberInput2, 4);
+                    gaRateDetailTable.PositionedControls.AddAtPosition(ebCalculatedCharge, iCol, stepNumber);
 
                     // The " + " is added only before the first step charge, so for charges 10 and
                     // 5 this gives " + 105". The string is not read again in this method.
-                    CompDetails += (iStepCounter == 0) ? " + " : string.Empty;
-                    CompDetails += Converter.CastToString(stepCharge);
-                    totalCause += stepCharge;
+                    chargeDetails += (iStepCounter == 0) ? " + " : string.Empty;
+                    chargeDetails += Converter.CastToString(stepCharge);
+                    totalCharges += stepCharge;
 
                     iStepCounter++;
-                    // iiStep is set again from iStepCounter at the top of each pass, so this raise
+                    // stepNumber is set again from iStepCounter at the top of each pass, so this raise
                     // only matters for the total row placed after the loop.
-                    iiStep++;
+                    stepNumber++;
 
                 }
 
 
 
                 Label lblTotCharge = CreateLabel("lblTotCharge" + count, "<b>Total Charges</b>", "", 90);
-                // After the loop, iiStep has been raised twice in the last pass, so it is
+                // After the loop, stepNumber has been raised twice in the last pass, so it is
                 // NumberOfSteps + 2 and the total row leaves one empty row below the last step.
                 // With 3 steps the steps sit on rows 1 to 3 and the total on row 5. iCol is the
                 // charge column, so the label goes one column to its left.
-                gaRateDetailTable.PositionedControls.AddAtPosition(lblTotCharge, iCol - 1, iiStep);
+                gaRateDetailTable.PositionedControls.AddAtPosition(lblTotCharge, iCol - 1, stepNumber);
 
-                EditBox ebTotalCharge = CreateEditBox("ebTotalCharge" + count, false, 0, "", 90, Converter.CastToString(totalCause),
+                EditBox ebTotalCharge = CreateEditBox("ebTotalCharge" + count, false, 0, "", 90, Converter.CastToString(totalCharges),
                                                         "", EditBox.TextFormats.HENumericDisplay, 2);
                 ebTotalCharge.Height = Unit.Pixel(5);
-                gaRateDetailTable.PositionedControls.AddAtPosition(ebTotalCharge, iCol, iiStep);
+                gaRateDetailTable.PositionedControls.AddAtPosition(ebTotalCharge, iCol, stepNumber);
 
             }
             else

@@ -37,47 +37,47 @@ namespace Welririx.Billing
       // row so that row cells line up under these headers.
       int l_column = NullDefault.IntDefault;
 
-      string l_spaces = "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;";
+      string l_stepUsageIndent = "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;";
 
       // Only this layout shows the raw step usage in its own column. In the other layout the
       // billed usage box carries the "Step n" caption instead.
       if (p_lineItemRate.DepositCharge.DepositChargeKey == 1)
       {
-        Label l_QuantityLabel = CreateLabel("lblQuantity" + p_count, l_spaces + "<B>Step Usage" + "<br>" + l_spaces + "&nbsp;" +
+        Label l_QuantityLabel = CreateLabel("lblQuantity" + p_count, l_stepUsageIndent + "<B>Step Usage" + "<br>" + l_stepUsageIndent + "&nbsp;" +
                                                                      "(" + p_lineItemRate.CalculationDetail.UnitOfMeasure + ")" + "</B>", "", 140);
         l_groupArea.PositionedControls.AddAtPosition(l_QuantityLabel, l_column, 0);
         l_column++;
       }
 
-      string l_spaces_for_ViewDocs = "&nbsp;&nbsp;&nbsp;&nbsp;";
+      string l_billedUsageIndent = "&nbsp;&nbsp;&nbsp;&nbsp;";
 
-      string l_document3 = NullDefault.StringDefault;
+      string l_billedUsageHeader = NullDefault.StringDefault;
       if (p_lineItemRate.DepositCharge.DepositChargeKey == 1)
       {
-        l_document3 = l_spaces_for_ViewDocs + "<B>&nbsp;&nbsp;" + "Billed Usage" + "<br>"
-                      + l_spaces_for_ViewDocs + "&nbsp;" + "(" + p_lineItemRate.CalculationDetail.UnitOfMeasure + ")" + "</B>";
-        Label l_lblBilledUsage = CreateLabel("lblBilled" + p_count, l_document3, "", 90);
+        l_billedUsageHeader = l_billedUsageIndent + "<B>&nbsp;&nbsp;" + "Billed Usage" + "<br>"
+                      + l_billedUsageIndent + "&nbsp;" + "(" + p_lineItemRate.CalculationDetail.UnitOfMeasure + ")" + "</B>";
+        Label l_lblBilledUsage = CreateLabel("lblBilled" + p_count, l_billedUsageHeader, "", 90);
         l_groupArea.PositionedControls.AddAtPosition(l_lblBilledUsage, l_column, 0);
       }
       else
       {
         // The run of spaces stands in for the width of the missing Step Usage column, so the
         // header stays roughly above its values.
-        l_document3 = l_spaces_for_ViewDocs + l_spaces_for_ViewDocs + l_spaces_for_ViewDocs + l_spaces_for_ViewDocs
-                      + l_spaces_for_ViewDocs + "<B>&nbsp;&nbsp;" + "Billed Usage" + "</B>";
-        Label l_lblBilledUsage = CreateLabel("lblBilled" + p_count, l_document3, "", 140);
+        l_billedUsageHeader = l_billedUsageIndent + l_billedUsageIndent + l_billedUsageIndent + l_billedUsageIndent
+                      + l_billedUsageIndent + "<B>&nbsp;&nbsp;" + "Billed Usage" + "</B>";
+        Label l_lblBilledUsage = CreateLabel("lblBilled" + p_count, l_billedUsageHeader, "", 140);
         l_groupArea.PositionedControls.AddAtPosition(l_lblBilledUsage, l_column, 0);
       }
 
       l_column++;
 
-      string l_spaces1 = "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;";
-      Label l_lblRate = CreateLabel("lblRate" + p_count, l_spaces1 + "<B>" + "Rate" + "</B>", "", 90);
+      string l_rateIndent = "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;";
+      Label l_lblRate = CreateLabel("lblRate" + p_count, l_rateIndent + "<B>" + "Rate" + "</B>", "", 90);
       l_groupArea.PositionedControls.AddAtPosition(l_lblRate, l_column, 0);
       l_column++;
 
-      string l_spaces2 = "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;" ;
-      Label l_lblCalculatedCharge = CreateLabel("lblCalculated" + p_count, l_spaces2 + "<B>&nbsp;" + "Calculated" + " <br>" + l_spaces2 + "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;" + "Charge" + "</B>", "", 90);
+      string l_calculatedIndent = "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;" ;
+      Label l_lblCalculatedCharge = CreateLabel("lblCalculated" + p_count, l_calculatedIndent + "<B>&nbsp;" + "Calculated" + " <br>" + l_calculatedIndent + "&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;" + "Charge" + "</B>", "", 90);
       l_groupArea.PositionedControls.AddAtPosition(l_lblCalculatedCharge, l_column, 0);
       l_column++;
 
@@ -432,7 +432,7 @@ namespace Welririx.Billing
             int l_numberOfLineItemRates = NullDefault.IntDefault;
             string l_tempCalcToolTip = NullDefault.StringDefault;
 
-            foreach (ILineItemRate l_objLineItemRates in l_objLineItem.LineItemRates)
+            foreach (ILineItemRate l_objLineItemRate in l_objLineItem.LineItemRates)
             {
               if (l_result.IsSuccess)
               {
@@ -442,7 +442,7 @@ namespace Welririx.Billing
                 // section.
                 l_strCurrRateMaintenanceNumber = Converter.CastToString(l_currentRateMaintenanceNumber);
                 string l_lineItemAmountStr =
-                  Converter.CastToString(Math.Round(l_objLineItemRates.CalculationDetail.TotalBillableUsage, 2));
+                  Converter.CastToString(Math.Round(l_objLineItemRate.CalculationDetail.TotalBillableUsage, 2));
 
                 if (l_iLineItemRatesCount > 1)
                 {
@@ -451,23 +451,23 @@ namespace Welririx.Billing
                     // GetParentValueType returns the operator that links this rate to the ones
                     // before it. While fewer than two rates have been written, a " + " is just
                     // appended.
-                    if (l_numberOfLineItemRates < 2 && GetParentValueType(l_objLineItemRates) == " + ")
+                    if (l_numberOfLineItemRates < 2 && GetParentValueType(l_objLineItemRate) == " + ")
                     {
-                      l_calculationToolTip.Append(GetParentValueType(l_objLineItemRates));
+                      l_calculationToolTip.Append(GetParentValueType(l_objLineItemRate));
                     }
                     else
-                      if (l_numberOfLineItemRates >= 2 && GetParentValueType(l_objLineItemRates) == " + ")
+                      if (l_numberOfLineItemRates >= 2 && GetParentValueType(l_objLineItemRate) == " + ")
                       {
                         // From the third rate on, a " + " closes the current group and opens a new
                         // one. The new group is seeded with the first rate's text saved in
                         // l_tempCalcToolTip.
                         l_calculationToolTip.Append(" ) ");
-                        l_calculationToolTip.Append(GetParentValueType(l_objLineItemRates) + " ( " + l_tempCalcToolTip +
+                        l_calculationToolTip.Append(GetParentValueType(l_objLineItemRate) + " ( " + l_tempCalcToolTip +
                                                     " + ");
                       }
                       else
-                        if (GetParentValueType(l_objLineItemRates) == " * " || GetParentValueType(l_objLineItemRates) == " / " ||
-                            GetParentValueType(l_objLineItemRates) == " % ")
+                        if (GetParentValueType(l_objLineItemRate) == " * " || GetParentValueType(l_objLineItemRate) == " / " ||
+                            GetParentValueType(l_objLineItemRate) == " % ")
                         {
                           // Multiplying, dividing or taking a remainder must apply to everything
                           // built so far. So the group is closed, the operator appended, and a " (
@@ -475,7 +475,7 @@ namespace Welririx.Billing
                           // * " becomes " (  ( 10 + 20 ) * ", and the next amount then follows the
                           // operator.
                           l_calculationToolTip.Append(" ) ");
-                          l_calculationToolTip.Append(GetParentValueType(l_objLineItemRates));
+                          l_calculationToolTip.Append(GetParentValueType(l_objLineItemRate));
 
                           string l_endofCalculationStr = l_calculationToolTip.ToString();
                           int l_index = l_endofCalculationStr.Length - 1;
@@ -494,17 +494,17 @@ namespace Welririx.Billing
                   }
 
                   // Prorated or calculated charge
-                  if (l_objLineItemRates.CalculationDetail.ProratedAmount > (decimal)NullDefault.IntDefault)
+                  if (l_objLineItemRate.CalculationDetail.ProratedAmount > (decimal)NullDefault.IntDefault)
                   {
                     l_calculationToolTip.Append(
-                        Converter.CastToString(l_objLineItemRates.CalculationDetail.ProratedAmount));
+                        Converter.CastToString(l_objLineItemRate.CalculationDetail.ProratedAmount));
                     l_numberOfLineItemRates++;
                   }
                   else
                       {
                         // "G29" writes the full decimal without trailing zeros or exponent
                         // rounding.
-                        l_calculationToolTip.Append(l_objLineItemRates.CalculationDetail.FullAmount.ToString("G29"));
+                        l_calculationToolTip.Append(l_objLineItemRate.CalculationDetail.FullAmount.ToString("G29"));
                       l_numberOfLineItemRates++;
                       }
 
@@ -526,14 +526,14 @@ namespace Welririx.Billing
                 //The information section is rendered once, for the first Line Item Rate.
                 if (l_currentRateMaintenanceNumber == NullDefault.IntDefault)
                 {
-                  l_result += RenderRateTableInformationSection(l_objDynamicGUI, l_objLineItemRates, l_iLineItemRatesCount, l_strCurrRateMaintenanceNumber);
+                  l_result += RenderRateTableInformationSection(l_objDynamicGUI, l_objLineItemRate, l_iLineItemRatesCount, l_strCurrRateMaintenanceNumber);
                 }
 
                 if (l_result.IsSuccess)
                 {
                   l_objDynamicGUI.SetParent(m_SWAP_RATETABLEGroupArea);
 
-                  l_result += RenderRateTableDetailSection(l_objDynamicGUI, l_objLineItemRates, l_iLineItemRatesCount,
+                  l_result += RenderRateTableDetailSection(l_objDynamicGUI, l_objLineItemRate, l_iLineItemRatesCount,
                       l_strCurrRateMaintenanceNumber, l_lineItemAmountStr);
                 }
               }
@@ -586,15 +586,15 @@ namespace Welririx.Billing
             // stopped, so table control IDs do not clash with rate IDs.
             IDictionary<long, bool> l_renderedTables = new Dictionary<long, bool>();
 
-            foreach (ILineItemRate l_objLineItemRates in l_objLineItem.LineItemRates)
+            foreach (ILineItemRate l_objLineItemRate in l_objLineItem.LineItemRates)
             {
-              ICalculationTable t = l_objLineItemRates.CalculationDetail.CalculationTable;
-              if (t != null && t.CalculationTableKey != 1 && !l_renderedTables.ContainsKey(t.CalculationTableKey))
+              ICalculationTable l_calculationTable = l_objLineItemRate.CalculationDetail.CalculationTable;
+              if (l_calculationTable != null && l_calculationTable.CalculationTableKey != 1 && !l_renderedTables.ContainsKey(l_calculationTable.CalculationTableKey))
               {
                 l_objDynamicGUI = new DynamicGUI(l_grpArea);
                 l_objDynamicGUI.SetToDefaultParent();
-                RenderTableCalculationDetail(l_grpArea, l_objDynamicGUI, t, l_currentRateMaintenanceNumber++);
-                l_renderedTables.Add(t.CalculationTableKey, true);
+                RenderTableCalculationDetail(l_grpArea, l_objDynamicGUI, l_calculationTable, l_currentRateMaintenanceNumber++);
+                l_renderedTables.Add(l_calculationTable.CalculationTableKey, true);
               }
             }
 

@@ -143,7 +143,7 @@ namespace Welririx.Billing
             // nothing.
             if (p_penaltyKeys.Count > 0)
             {
-                retVal += RenderPenltyRunDetails(p_dynamicGUI, p_penaltyKeys);
+                retVal += RenderPenaltyRunDetails(p_dynamicGUI, p_penaltyKeys);
             }
 
             if (delinquencyExempt != NullDefault.StringDefault)
@@ -220,7 +220,7 @@ namespace Welririx.Billing
             uccUserControlContainer.ResizesToContent = true;
             uccUserControlContainer.FollowsRightEdge = false;
             uccUserControlContainer.FollowsBottomEdge = false;
-            // The width comes from the height constant, which is how the shown code sets it.
+            // The width comes from the height constant.
             uccUserControlContainer.Width = Unit.Pixel(m_HEIGHT_LINEITEM_INFOVIEWERPage);
 
             retVal += p_objDynamicGUI.AddUserContrlContainer(uccUserControlContainer);
@@ -433,12 +433,12 @@ namespace Welririx.Billing
             {
                 // The label is looked up after it is added, to format the raw amount as currency
                 // with 2 decimals.
-                Welririx.UI.Web.Controls.Label appletPrncipalChargeAmount = this.FindControl("lblPrincipalChargeAmount") as Welririx.UI.Web.Controls.Label;
+                Welririx.UI.Web.Controls.Label lblPrincipalChargeAmount = this.FindControl("lblPrincipalChargeAmount") as Welririx.UI.Web.Controls.Label;
 
-                if (appletPrncipalChargeAmount != null)
+                if (lblPrincipalChargeAmount != null)
                 {
-                    appletPrncipalChargeAmount.FormatType = EditBox.TextFormats.Currency;
-                    appletPrncipalChargeAmount.DecimalPlaces = 2;
+                    lblPrincipalChargeAmount.FormatType = EditBox.TextFormats.Currency;
+                    lblPrincipalChargeAmount.DecimalPlaces = 2;
                 }
 
                 if (lineItem.IsPaid)
@@ -458,12 +458,12 @@ namespace Welririx.Billing
 
             if (retVal.IsSuccess)
             {
-                retVal += RenderSummaryDisputSection(dynamicGUI, pendingType, status);
+                retVal += RenderSummaryDisputeSection(dynamicGUI, pendingType, status);
             }
             return retVal;
         }
 
-        Result RenderSummaryDisputSection(DynamicGUI dynamicGUI, string pendingType, string status)
+        Result RenderSummaryDisputeSection(DynamicGUI dynamicGUI, string pendingType, string status)
         {
             Result retVal = Result.Success;
 

@@ -43,8 +43,8 @@ namespace Welririx.Billing
         private const string m_ACCOUNTACTIVITY = "AccountActivity";
         private const string m_LINEITEMRATES = "LineItemRateCollection";
         private const string m_ADJUSTMENTS = "AdjustmentCollection";//Line Item related
-        private const string m_OneoffChargeS = "OneoffChargeCollection";
-        private const string _OneoffCharge = "OneoffCharge";
+        private const string m_ONEOFFCHARGES = "OneoffChargeCollection";
+        private const string _ONEOFFCHARGE = "OneoffCharge";
         private const string m_DEPOSITCHARGES = "DepositChargeCollection";
         private const string m_DEPOSITADJUSTMENTS = "DepositAdjustmentCollection";
         private const string m_PAYMENT = "Payment";
@@ -58,7 +58,7 @@ namespace Welririx.Billing
        
         //used in Transaction Tab
         private const string m_PAYMENTMoniker = "Welririx.Billing.Payment";
-        private const string m_MANAGEDSIPUTEAPPLETMoniker = "Welririx.Billing.ManageDisputeApplet";
+        private const string m_MANAGEDISPUTEAPPLETMoniker = "Welririx.Billing.ManageDisputeApplet";
         private const string m_DISPUTEINFOVIEWERAPPLETMoniker = "Welririx.Billing.DisputeInfoViewerApplet";
         private const string m_DISPUTEMoniker = "Welririx.Billing.Dispute";
         private const string m_DISPUTESMoniker = "Welririx.Billing.DisputeCollection";
@@ -75,7 +75,7 @@ namespace Welririx.Billing
         //used in Manage applet
         private const string m_ADJUSTMENTMoniker = "Welririx.Billing.Adjustment";
         private const string m_ADJUSTMENTSMoniker = "Welririx.Billing.AdjustmentCollection";
-        private const string m_OneoffChargeSMoniker = "Welririx.Billing.OneoffChargeCollection";
+        private const string m_ONEOFFCHARGESMoniker = "Welririx.Billing.OneoffChargeCollection";
         //Line Item Rate
         private const string m_LINEITEMRATES_Moniker = "Welririx.Billing.LineItemRateCollection";
         private const string m_RATETABLEDETAIL_Moniker = "Welririx.Resources.RateTable.RateTableDetail";
@@ -136,7 +136,7 @@ namespace Welririx.Billing
         private const string m_LINEITEM_SUMMARY_INFORMATIONPage = "LineItemInfoviewerSummaryTabInformationSwap.ascx";
         private const string m_LINEITEM_BALANCESPage = "LineItemInfoviewerLineItemTabBalancesSwap.ascx";
         private const string m_LINEITEM_SURCHARGE_GRIDPage  = "LineItemInfoviewerSurchargeGridSwap.ascx";
-        private const string m_LINEITEM_OneoffCharge_GRIDPage = "LineItemInfoviewerOneoffChargeGridSwap.ascx";
+        private const string m_LINEITEM_ONEOFFCHARGE_GRIDPage = "LineItemInfoviewerOneoffChargeGridSwap.ascx";
 
         //Deposit information
         private const string m_LINEITEM_SUMMARY_DEPOSIT_INFORMATIONPage = "LineItemInfoviewerSummaryTabDepositInformationSwap.ascx";
@@ -163,7 +163,7 @@ namespace Welririx.Billing
         private const string m_SVMETERSIZEBASED = "MeterSizeBasedLineItem";
         private const string m_SVLINEITEMKEY = "SelectedLineItemKey";
         private const string _SVLINEITEMTYPE = "TypeOfLineItem";
-        private const string m_SVSUMOFOneoffChargeQUANTITIES = "SumOfOneoffChargeQuantities";
+        private const string m_SVSUMOFONEOFFCHARGEQUANTITIES = "SumOfOneoffChargeQuantities";
         private const string m_SVPENALTYTRANSACTIONS = "PenaltyTransaction";
         private const string m_SVPENALTYKEYS = "PenaltyKeys";
         #endregion
@@ -177,7 +177,7 @@ namespace Welririx.Billing
         //For Tabs
         private const string  m_TAB_UccControl = "uccTabControl";
         private const string m_INFORMATION_GroupArea = "gaOneoffChargeInformation";
-        private const string m_OneoffCharge_TabControl = "tabOneoffCharge";
+        private const string m_ONEOFFCHARGE_TabControl = "tabOneoffCharge";
 
         /// <summary>
         /// Constants assosiated with the formation of the tabs
@@ -260,7 +260,7 @@ namespace Welririx.Billing
         {
             this.ClearStateValue(m_SVLINEITEMKEY);
             this.ClearStateValue(_SVLINEITEMTYPE);
-            this.ClearStateValue(m_SVSUMOFOneoffChargeQUANTITIES);
+            this.ClearStateValue(m_SVSUMOFONEOFFCHARGEQUANTITIES);
             this.ClearStateValue(m_SVPENALTYTRANSACTIONS);
             this.ClearStateValue(m_SVPENALTYKEYS);
             // This key is written as a literal in SetDefaultValues and InitialLoad(id), with no
@@ -307,10 +307,10 @@ namespace Welririx.Billing
                     this.CompList.Add(adc, m_ADJUSTMENTS);
                 }
                 
-                IOneoffChargeCollection OneoffCharge = NewComponent(m_OneoffChargeSMoniker, this.CurrentUser) as IOneoffChargeCollection;
-                if (OneoffCharge != null)
+                IOneoffChargeCollection oneoffCharges = NewComponent(m_ONEOFFCHARGESMoniker, this.CurrentUser) as IOneoffChargeCollection;
+                if (oneoffCharges != null)
                 {
-                    this.CompList.Add(OneoffCharge, m_OneoffChargeS);
+                    this.CompList.Add(oneoffCharges, m_ONEOFFCHARGES);
                 }
 
                 IDepositChargeCollection dcc = NewComponent(m_DEPOSITCHARGESMoniker, this.CurrentUser) as IDepositChargeCollection;
