@@ -170,7 +170,6 @@ namespace Welririx.Billing
         /// <returns>Welririx.UI.Web.Controls.GroupArea</returns>
         private GroupArea CreateDynamicGroupArea(string p_strGroupAreaID, string p_strImageName, string p_strTitle, int p_iWidth)
         {
-            var objResult = Result.Success;
             var ctlGroupArea = new GroupArea
             {
                 ID = p_strGroupAreaID,
@@ -601,8 +600,7 @@ namespace Welririx.Billing
             }
             catch (Exception objException)
             {
-                var strMessage = objException.Message;
-                objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, strMessage);
+                objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, objException.Message);
             }
             return objResult;
         }
@@ -695,8 +693,7 @@ namespace Welririx.Billing
             }
             catch (Exception objException)
             {
-                var strMessage = objException.Message;
-                objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, strMessage);
+                objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, objException.Message);
             }
 
             return objResult;

@@ -217,9 +217,7 @@ namespace Welririx.Billing
 
                             if (groupAreaInformation != null)
                             {
-                                String groupArea = "gaSummaryDepositAdjustmentInformation" + Converter.CastToString(dRow["gcAdjustmentKey"]);
-
-                                groupAreaInformation.ID = groupArea;
+                                groupAreaInformation.ID = "gaSummaryDepositAdjustmentInformation" + Converter.CastToString(dRow["gcAdjustmentKey"]);
                             }
                         }
 
@@ -545,9 +543,7 @@ namespace Welririx.Billing
                         {
                             dynamicGUI.SetParent("gaLineItemTabInformation");
 
-                            decimal decRefundAmt = Converter.ConvertToDecimal(refundItem.Amount);
-
-                            string strRefundAmount = decRefundAmt.ToString("C") + " refunded for adjustment ";
+                            string strRefundAmount = Converter.ConvertToDecimal(refundItem.Amount).ToString("C") + " refunded for adjustment ";
 
                             result += dynamicGUI.AddTextTemplate("ttRefundAdjustment" + refundItem.Adjustment.AdjustmentKey.ToString(), "{0} {1}", 500, true, "BulletImage.gif");
 

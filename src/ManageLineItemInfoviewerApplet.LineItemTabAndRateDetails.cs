@@ -248,7 +248,7 @@ namespace Welririx.Billing
                 if (lineItemRate.CalculationDetail.EffectiveDate != NullDefault.DateTimeDefault)
                 {
                     dynamicGUI.SetParent(groupAreaName);
-                    result += this.CreateDynamicTemplate(dynamicGUI, 200, "ttEffectiveDate" + count, Converter.CastToString("Effective " + lineItemRate.CalculationDetail.EffectiveDate.ToShortDateString()));
+                    result += this.CreateDynamicTemplate(dynamicGUI, 200, "ttEffectiveDate" + count, "Effective " + lineItemRate.CalculationDetail.EffectiveDate.ToShortDateString());
                 }
 
                 if (lineItemRate.CalculationDetail.EffectiveToDate != NullDefault.DateTimeDefault)
@@ -334,7 +334,7 @@ namespace Welririx.Billing
                     // Worked example: 1500 Cubic Feet * 7.48 / 100 RPU = 112.2 units. The shown
                     // units are rounded to 2 decimals, while the stored ConvertedUnits value is
                     // not rounded.
-                    tooltip = "( " + Converter.CastToString(billableUsage) + " " + uom + " * " + Converter.CastToString(conversionFactor) + " ) / " + lineItemRate.CalculationDetail.RatePerUnit + " = " + Math.Round(unitsPerRate, 2) + " " + lineItemRate.CalculationDetail.UnitOfMeasure + " ) Represents: (Calculation Detail Billable Usage * Conversion Factor) / RPU = Calculation Detail Usage Units where the Result is rounded to two decimal places.";
+                    tooltip = "( " + billableUsage + " " + uom + " * " + Converter.CastToString(conversionFactor) + " ) / " + lineItemRate.CalculationDetail.RatePerUnit + " = " + Math.Round(unitsPerRate, 2) + " " + lineItemRate.CalculationDetail.UnitOfMeasure + " ) Represents: (Calculation Detail Billable Usage * Conversion Factor) / RPU = Calculation Detail Usage Units where the Result is rounded to two decimal places.";
                 }
 
                 // For deposit charges (key above 1) the usage tooltip is cleared, so the Units row
@@ -448,14 +448,12 @@ namespace Welririx.Billing
         /// <returns></returns>
         private bool CanShowRateDays(ILineItemRate lineItemRate)
         {
-            bool showRateDays = false;
             // Rate days shown here are exclusive with days between reads, so both rows never
             // appear for the same step-prorated rate-change usage rate.
-            showRateDays = !IsShowDayBetweenReads(lineItemRate) &&
+            return !IsShowDayBetweenReads(lineItemRate) &&
                             lineItemRate.CalculationDetail.IsProrateStepsRateChange &&
                             lineItemRate.CalculationDetail.UseForProrating == 1 &&
                             lineItemRate.CalculationDetail.RateTableDetail.RateType == RateTableRateType.Usage;
-            return showRateDays;
         } // end CanShowRateDays
 
         /// <summary>

@@ -514,8 +514,7 @@ namespace Welririx.Billing
                         Grid grdOneoff = FindControl("grdOneoffCharge") as Grid;
                         if (grdOneoff != null)
                         {
-                            string grdIDOneoff = "grdLineitemOneoffCharge";
-                            grdOneoff.ID = grdIDOneoff;
+                            grdOneoff.ID = "grdLineitemOneoffCharge";
 
                             // The NSF type reuses the one-off grid and only changes its title.
                             if (lineItemType.Equals("NSFType"))
@@ -548,8 +547,7 @@ namespace Welririx.Billing
                     Grid grdDeposit = FindControl("grdDepositCharge") as Grid;
                     if (grdDeposit != null)
                     {
-                        string grdIDDeposit = "grdLineitemDepositCharge";
-                        grdDeposit.ID = grdIDDeposit;
+                        grdDeposit.ID = "grdLineitemDepositCharge";
                     }
                     else
                     {
@@ -579,8 +577,7 @@ namespace Welririx.Billing
                     Grid grdSurcharge = FindControl("grdSurcharge") as Grid;
                     if (grdSurcharge != null)
                     {
-                        string grdIDSurcharge = "grdLineitemSurcharge";
-                        grdSurcharge.ID = grdIDSurcharge;
+                        grdSurcharge.ID = "grdLineitemSurcharge";
                     }
                     else
                     {

@@ -68,14 +68,10 @@ namespace Welririx.Billing
             Result result = Result.Success;
             bool tempShowDailyNumber = NullDefault.BoolDefault;
 
-            decimal penaltyAmount = NullDefault.DecimalDefault;
-
             try
             {
                 foreach (ILineItemPenaltyStage stage in lineItemPenalty.LineItemPenaltyStages)
                 {
-                    penaltyAmount = stage.PenaltyAmount;
-
                     // Any stage with daily days shows the daily number column.
                     if (stage.DailyNumberOfDays > 0)
                     {
@@ -91,7 +87,7 @@ namespace Welririx.Billing
                         stage.PenaltyFrequency.NumberOfDays,
                         (stage.PenaltyFrequency.FlatAmount > 0) ? stage.PenaltyFrequency.FlatAmount : stage.PenaltyFrequency.PenaltyPercentage,
                         stage.LineItemAmount,
-                        penaltyAmount,
+                        stage.PenaltyAmount,
                         stage.LineItemPenaltyStageKey,
                         stage.DailyNumberOfDays
                     });
@@ -556,7 +552,7 @@ namespace Welririx.Billing
                     // tooltip.
                     strPrintText = lineItem.PrintText.Remove(40, lineItem.PrintText.Length - 40);
                     strPrintText += "...";
-                    strlblPrintTextToolTip = (string)lineItem.PrintText;
+                    strlblPrintTextToolTip = lineItem.PrintText;
 
                 }
                 // An empty print text still adds a blank template so the group area keeps the same

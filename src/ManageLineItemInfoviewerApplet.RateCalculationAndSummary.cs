@@ -340,8 +340,7 @@ namespace Welririx.Billing
                             GroupArea groupAreaInformation = FindControl("gaInformationInSummaryTab") as GroupArea;
                             if (groupAreaInformation != null)
                             {
-                                string gaOfflineAdjInformation = "gaSummaryAdjustmentInformation" + Converter.CastToString(dr["gcAdjustmentKey"]);
-                                groupAreaInformation.ID = gaOfflineAdjInformation;
+                                groupAreaInformation.ID = "gaSummaryAdjustmentInformation" + Converter.CastToString(dr["gcAdjustmentKey"]);
                             }
 
                             EditBox ebCreditAmount = FindControl("ebCreditAmount") as EditBox;

@@ -121,7 +121,7 @@ namespace Welririx.Billing
             if ((lineItemRate.CalculationDetail.RateTableDetail != null))
             {
 
-                decimal totalCharges = (decimal)NullDefault.IntDefault;
+                decimal totalCharges = NullDefault.IntDefault;
                 int stepNumber = NullDefault.IntDefault;
                 String chargeDetails = NullDefault.StringDefault;
                 var isTiersProrated = IsTiersProrated(lineItemRate);
@@ -134,11 +134,6 @@ namespace Welririx.Billing
                     // Each step row begins again at column 0 so its cells line up under the header
                     // cells.
                     iCol = NullDefault.IntDefault;
-
-
-
-                    EditBox ebQuantity = new EditBox();
-
 
                     var prorateStep = GetProratedStep(stepNumber, lineItemRate.CalculationDetail);
                     var ebValue = GetNonProratedStep(stepNumber, lineItemRate.CalculationDetail.RateTableDetail);
@@ -165,14 +160,14 @@ namespace Welririx.Billing
                         tooltipValue = prorateStep;
                         toolTipMessage = "Prorated Step Value = Step( " + ebValue + " )";
 
-                        if ((RateTableRateType)lineItemRate.CalculationDetail.RateTableDetail.RateType == RateTableRateType.PercentageBased)
+                        if (lineItemRate.CalculationDetail.RateTableDetail.RateType == RateTableRateType.PercentageBased)
                         {
                             toolTipMessage = "Prorated Step Value = Base Usage(" + lineItemRate.CalculationDetail.BaseBillableUsage + ") * Percentage Step(" + ebValue + " / 100)";
                         }
 
                         // The service-day factor is added only when StandardCycleDays is above the
                         // default, which keeps a zero divisor out of the shown formula.
-                        if (isTiersProrated && ((decimal)lineItemRate.CalculationDetail.StandardCycleDays > NullDefault.DecimalDefault))
+                        if (isTiersProrated && (lineItemRate.CalculationDetail.StandardCycleDays > NullDefault.DecimalDefault))
                         {
                             var daysBetweenReads = lineItemRate.CalculationDetail.DaysBetweenReads;
                             toolTipMessage += $" * Service Days( {daysBetweenReads} / {lineItemRate.CalculationDetail.StandardCycleDays} )";
@@ -186,7 +181,7 @@ namespace Welririx.Billing
 
                     // Control IDs join the rate index (count) with the zero-based step, so they
                     // stay unique across several rate tables on the same page.
-                    ebQuantity = CreateEditBox("ebquantity" + count + iStepCounter.ToString(), false, 50, "Step " + stepCount, 140, tooltipValue, toolTipMessage, EditBox.TextFormats.NumberInput2, 4);
+                    EditBox ebQuantity = CreateEditBox("ebquantity" + count + iStepCounter.ToString(), false, 50, "Step " + stepCount, 140, tooltipValue, toolTipMessage, EditBox.TextFormats.NumberInput2, 4);
 
 
 
@@ -347,8 +342,8 @@ namespace Welririx.Billing
                             gaRateTableDetail.Title = nodeSource;
                         }
 
-                        if ((RateTableRateType)lineItemRate.CalculationDetail.RateTableDetail.RateType != RateTableRateType.Constant &&
-                            ((RateTableRateType)lineItemRate.CalculationDetail.RateTableDetail.RateType != RateTableRateType.PercentageOfBaseMeterCharges))
+                        if (lineItemRate.CalculationDetail.RateTableDetail.RateType != RateTableRateType.Constant &&
+                            (lineItemRate.CalculationDetail.RateTableDetail.RateType != RateTableRateType.PercentageOfBaseMeterCharges))
                         {
                             result = result + RenderRateTableDetails(dynamicGUI, gaRateTableDetail, lineItemRate, billableUsage, count,
                             lineItemRatesCount);
@@ -381,9 +376,9 @@ namespace Welririx.Billing
                                 String effectiveTo = NullDefault.StringDefault;
                                 if (lineItemRate.CalculationDetail.EffectiveToDate != NullDefault.DateTimeDefault)
                                 {
-                                    effectiveTo = " - " + Converter.CastToString(lineItemRate.CalculationDetail.EffectiveToDate.ToShortDateString());
+                                    effectiveTo = " - " + lineItemRate.CalculationDetail.EffectiveToDate.ToShortDateString();
                                 }
-                                effectiveDesc = "Effective " + Converter.CastToString(lineItemRate.CalculationDetail.EffectiveDate.ToShortDateString()) + effectiveTo;
+                                effectiveDesc = "Effective " + lineItemRate.CalculationDetail.EffectiveDate.ToShortDateString() + effectiveTo;
                             }
 
                             if (lineItemRate.CalculationDetail.RateTableDetail.IsProrateBase)

@@ -101,7 +101,7 @@ namespace Welririx.Billing
           string l_stepNumberStr = Converter.CastToString(l_stepNumber);
           l_column = NullDefault.IntDefault;
 
-          EditBox l_quantityEditBox = new EditBox();
+          EditBox l_quantityEditBox;
           string l_quantityTooltip = NullDefault.StringDefault;
           decimal l_stepUsage = NullDefault.DecimalDefault;
           decimal l_proratedUsage = NullDefault.DecimalDefault;
@@ -112,7 +112,7 @@ namespace Welririx.Billing
           // standard cycle gives (100 * 15) / 30 = 50.
           if (p_lineItemRate.CalculationDetail.ProratedAmount > NullDefault.DecimalDefault)
           {
-            l_proratedUsage = (decimal)GetProratedStep(l_stepNumber, p_lineItemRate.CalculationDetail);
+            l_proratedUsage = GetProratedStep(l_stepNumber, p_lineItemRate.CalculationDetail);
             // A standard cycle length of zero or less would leave nothing to divide by, so the
             // usage is shown unscaled.
             if (p_lineItemRate.CalculationDetail.StandardCycleDays > NullDefault.DecimalDefault)
@@ -359,8 +359,7 @@ namespace Welririx.Billing
           // then free, and the renamed grid carries this rate's count suffix.
           if (result.IsSuccess)
           {
-            string l_strGrdID = "dgRateInformation" + p_strCount;
-            l_objGrid.ID = l_strGrdID;
+            l_objGrid.ID = "dgRateInformation" + p_strCount;
           }
         }
 
@@ -494,7 +493,7 @@ namespace Welririx.Billing
                   }
 
                   // Prorated or calculated charge
-                  if (l_objLineItemRate.CalculationDetail.ProratedAmount > (decimal)NullDefault.IntDefault)
+                  if (l_objLineItemRate.CalculationDetail.ProratedAmount > NullDefault.IntDefault)
                   {
                     l_calculationToolTip.Append(
                         Converter.CastToString(l_objLineItemRate.CalculationDetail.ProratedAmount));
@@ -652,7 +651,7 @@ namespace Welririx.Billing
 
         // prorated or calculated charge
         calculationToolTip.Append(" [ ");
-        if (meterRate.CalculationDetail.ProratedAmount > (decimal) NullDefault.IntDefault)
+        if (meterRate.CalculationDetail.ProratedAmount > NullDefault.IntDefault)
         {
           calculationToolTip.Append(Converter.CastToString(meterRate.CalculationDetail.ProratedAmount));
         }
