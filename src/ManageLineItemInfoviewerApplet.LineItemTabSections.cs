@@ -62,8 +62,6 @@ namespace Welririx.Billing
         {
             Result result = Result.Success;
 
-            CompList.GetByID("LineItem");
-
             result += CreateDynamicGroupArea(p_dynamicGUI, "gaLineItemAdjustments", "32x32_Adjustments.gif","ADJUSTMENTS");
 
             if ( result.IsSuccess )
