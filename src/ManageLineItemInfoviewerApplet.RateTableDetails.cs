@@ -136,8 +136,8 @@ namespace Welririx.Billing
                     iCol = NullDefault.IntDefault;
 
                     var prorateStep = GetProratedStep(stepNumber, lineItemRate.CalculationDetail);
-                    var ebValue = GetNonProratedStep(stepNumber, lineItemRate.CalculationDetail.RateTableDetail);
-                    var tooltipValue = ebValue;
+                    var nonProratedStep = GetNonProratedStep(stepNumber, lineItemRate.CalculationDetail.RateTableDetail);
+                    var tooltipValue = nonProratedStep;
                     var stepUsage = GetStepUsage(stepNumber, lineItemRate.CalculationDetail);
                     decimal stepRate = GetStepRate(stepNumber, lineItemRate.CalculationDetail.RateTableDetail);
                     var stepRateText = stepRate.ToString();
@@ -158,11 +158,11 @@ namespace Welririx.Billing
 
                         // if the tiers are being prorated for any reasons the tooltip should not be "Calculated Charge" but the prorated value.
                         tooltipValue = prorateStep;
-                        toolTipMessage = "Prorated Step Value = Step( " + ebValue + " )";
+                        toolTipMessage = "Prorated Step Value = Step( " + nonProratedStep + " )";
 
                         if (lineItemRate.CalculationDetail.RateTableDetail.RateType == RateTableRateType.PercentageBased)
                         {
-                            toolTipMessage = "Prorated Step Value = Base Usage(" + lineItemRate.CalculationDetail.BaseBillableUsage + ") * Percentage Step(" + ebValue + " / 100)";
+                            toolTipMessage = "Prorated Step Value = Base Usage(" + lineItemRate.CalculationDetail.BaseBillableUsage + ") * Percentage Step(" + nonProratedStep + " / 100)";
                         }
 
                         // The service-day factor is added only when StandardCycleDays is above the
